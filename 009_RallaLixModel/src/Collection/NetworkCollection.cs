@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using RallaLix.Model.Collection;
+
+namespace RallaLix.Model.Collection
+{
+    /// <summary>
+    /// Editable network collection. Duplicate checks use object equality, not NetID.
+    /// </summary>
+    [Serializable()]
+    public class NetworkCollection : ReadOnlyNetworkCollection
+    {
+        private bool _AllowDuplicates = true;
+
+        #region Constructors
+        public NetworkCollection()
+            : base()
+        {
+            _AllowDuplicates = true;
+        }
+
+        public NetworkCollection(bool isAllowDuplicates)
+            : base()
+        {
+            _AllowDuplicates = isAllowDuplicates;
+        }
+
+        public NetworkCollection(ICollectionContainer<INetworkBase> owner, string propertyName)
+            : base(owner, propertyName)
+        {
+            _AllowDuplicates = true;
+        }
+
+        public NetworkCollection(bool isAllowDuplicates, ICollectionContainer<INetworkBase> owner, string propertyName)
+            : base(owner, propertyName)
+        {
+            _AllowDuplicates = isAllowDuplicates;
+        }
+        #endregion Constructors
+
+        #region ICollection implementation
+
+        public void Add(INetworkBase obj)
+        {
+            // A rejected duplicate returns silently and the owner is not told.
+            if (!_AllowDuplicates && _Items.IndexOf(obj) != -1)
+            {
+                return;
+            }
+            ((ICollection<INetworkBase>)this).Add(obj);
+
+        }
+
+        /// <summary>
+        /// Goes through Add, so each item is checked for duplicates and reported to the owner.
+        /// </summary>
+        public void AddRange(ICollection<INetworkBase> collection)
+        {
+            IEnumerator<INetworkBase> list = collection.GetEnumerator();
+            while (list.MoveNext())
+            {
+                Add(list.Current);
+            }
+        }
+        public void AddRange(INetworkBase[] obj)
+        {
+            for (int i = 0; i < obj.Length; i++)
+            {
+                Add(obj[i]);
+            }
+        }
+
+        public void Insert(int index, INetworkBase obj)
+        {
+            // A rejected insert returns silently and skips the index check.
+            if (!_AllowDuplicates && _Items.IndexOf(obj) != -1)
+            {
+                return;
+            }
+            base.Insert(index, obj);
+        }
+
+        public void Clear()
+        {
+            ((ICollection<INetworkBase>)this).Clear();
+        }
+
+        public void RemoveAt(int index)
+        {
+            base.RemoveAt(index);
+        }
+
+        public bool Remove(INetworkBase obj)
+        {
+            return ((ICollection<INetworkBase>)this).Remove(obj);
+        }
+
+        public override bool IsReadOnly
+        {
+            get
+            {
+                return false;
+            }
+        }
+        #endregion ICollection implementation
+
+        #region Property
+
+        /// <summary>
+        /// Writing by index bypasses both the duplicate check and the owner notification.
+        /// </summary>
+        public new INetworkBase this[int index]
+        {
+            get
+            {
+                return GetItem(index);
+            }
+            set
+            {
+                _Items[index] = value;
+            }
+        }
+
+        #endregion Property
+
+    }
+}
