@@ -5,6 +5,7 @@ namespace RallaLix.Model
         /// <summary>
         /// Succeed is zero, so an unset OpenState reads as Succeed.
         /// </summary>
-        Succeed, Pending, Failed
+        Succeed, Pending, Failed,
+        SUCCESSED = Succeed, OPENING = Pending, NOT_OPEN = Failed
     }
 }

@@ -8,6 +8,7 @@ namespace RallaLix.Model.Collection
         /// <summary>
         /// ToEnd is zero, so the default direction is appending.
         /// </summary>
-        ToEnd, ToBegin
+        ToEnd, ToBegin,
+        Forward = ToEnd
     }
 }

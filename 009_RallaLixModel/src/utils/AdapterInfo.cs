@@ -1,4 +1,3 @@
-using RallaLix.Resource.lib;
 using System;
 using System.Collections.Generic;
 

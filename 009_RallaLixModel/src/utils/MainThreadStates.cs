@@ -101,7 +101,7 @@ namespace RallaLix.Model.utils
             // IsExited.
             if (stmError == StmError.INIT_P2P || stmError == StmError.REM_P2P || stmError == StmError.INIT_SERV_6887 || stmError == (StmError.INIT_P2P | StmError.LICENSING))
             {
-                if (stmTask != StmTask.STOPING)
+                if (stmTask != StmTask.STOPING && stmTask != StmTask.STOPED)
                 {
                     return SetValue(StmTask.STOPING);
                 }

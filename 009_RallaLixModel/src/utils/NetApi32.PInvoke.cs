@@ -219,7 +219,8 @@ namespace RallaLix.Model.utils
 		SERVICE_ERROR_IGNORE,
 		SERVICE_ERROR_NORMAL,
 		SERVICE_ERROR_SEVERE,
-		SERVICE_ERROR_CRITICAL
+		SERVICE_ERROR_CRITICAL,
+		Normal = SERVICE_ERROR_NORMAL
 	}
 
 	/// <summary>
@@ -231,7 +232,8 @@ namespace RallaLix.Model.utils
 		SERVICE_SYSTEM_START,
 		SERVICE_AUTO_START,
 		SERVICE_DEMAND_START,
-		SERVICE_DISABLED
+		SERVICE_DISABLED,
+		AutoStart = SERVICE_AUTO_START
 	}
 
 	[Flags]
@@ -241,7 +243,8 @@ namespace RallaLix.Model.utils
 		SERVICE_FILE_SYSTEM_DRIVER = 2u,
 		SERVICE_WIN32_OWN_PROCESS = 16u,
 		SERVICE_WIN32_SHARE_PROCESS = 32u,
-		SERVICE_INTERACTIVE_PROCESS = 256u
+		SERVICE_INTERACTIVE_PROCESS = 256u,
+		KernelDriver = SERVICE_KERNEL_DRIVER
 	}
 
 	public enum SetWindowPosZOrder
@@ -279,7 +282,14 @@ namespace RallaLix.Model.utils
 		None = 0,
 		AutoLogin = 1,
 		NonAutoLogin = 2,
-		Silent = 4
+		Silent = 4,
+		INSTALL = 8,
+		LAUNCH = 16,
+		NONE = None,
+		AUTO_LOGIN = AutoLogin,
+		NO_AUTO_LOGIN = NonAutoLogin,
+		SILENT_MODE = Silent,
+		QUIET = Silent
 	}
 
 	/// <summary>
@@ -303,7 +313,10 @@ namespace RallaLix.Model.utils
 		WEB_METHOD = 2048,
 		WEB_CONN_RESTORE = 4096,
 		LOGIN_EMPTY_ACT = 8192,
-		LICENSING = 16384
+		LICENSING = 16384,
+		RemoteServiceUnavailableError = 32768,
+		RemoteServiceRestrictedError = 65536,
+		NoError = NONE
 	}
 
 	public enum StmTask
@@ -327,7 +340,13 @@ namespace RallaLix.Model.utils
 		MSG_RECEIVING,
 		MSG_LOOP,
 		STOPING,
-		STOPED
+		STOPED,
+		maint,
+		ie401,
+		gethints,
+		data,
+		netlogin,
+		login = LOGIN
 	}
 
 	public enum SubItemPortion

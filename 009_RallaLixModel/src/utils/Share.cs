@@ -13,7 +13,11 @@ namespace RallaLix.Model.utils
         CRITICAL = 0x00,
         UPDATE = 0x01,
         UPGRADE = 0x02,
-        NOTHING = 0x04
+        NOTHING = 0x04,
+        FORCE_AVAILABLE = 0x08,
+        FORCE_INSTALL = 0x10,
+        AVAILABLE = UPDATE,
+        INSTALL = UPGRADE
     }
 
     public enum WindowsVersion
@@ -39,7 +43,14 @@ namespace RallaLix.Model.utils
         LogIn = 1,
         LogOut = (1 << 1),
         StandBy = (1 << 2),
-        Exit = (1 << 3)
+        Exit = (1 << 3),
+        Restart = (1 << 4),
+        /// <summary>
+        /// Same values as StandBy and Exit, so MainThreadStates stops on LogOut | PowerOff and on
+        /// CriticalErr.
+        /// </summary>
+        PowerOff = StandBy,
+        CriticalErr = Exit
     }
 
     public enum ToolBarStyles

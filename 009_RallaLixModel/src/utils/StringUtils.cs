@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 namespace RallaLix.Model.utils
 {
 
-	public abstract class StringUtils
+	public static class StringUtils
 	{
 
 		#region Static Fields
@@ -158,7 +158,7 @@ namespace RallaLix.Model.utils
 		/// <typeparam name="T">class that is used for serialization</typeparam>
 		/// <param name="data">instance of serializable class</param>
 		/// <returns>Base64 string, else string.Empty for a null instance</returns>
-		public static string ToBase64String<T>(T data) where T: new()
+		public static string ToBase64String<T>(this T data) where T: new()
 		{
 			return Convert.ToBase64String(SerializeObject(data));
 		}
@@ -169,7 +169,7 @@ namespace RallaLix.Model.utils
 		/// <typeparam name="T">class that is used for deserialization</typeparam>
 		/// <param name="sourceString">Base64 string</param>
 		/// <returns>Return an instance, else for empty data a default instance </returns>
-		public static T FromBase64String<T>(string sourceString) where T: new()
+		public static T FromBase64String<T>(this string sourceString) where T: new()
 		{
 			return DeserializeObject<T>(Convert.FromBase64String(sourceString));
 		}
@@ -230,7 +230,7 @@ namespace RallaLix.Model.utils
 		// Leave only main part of hostnme 
 		// </summary>
 		// <returns></returns>
-		public static string TruncateUserID(string userId)
+		public static string TruncateUserID(this string userId)
 		{
 			// Find last sequence of digits with length not less then 12 and ntName contain the only sequence.
 			string pttr = @"\.*(_+([0-9a-zA-Z]{12,}))$";
@@ -317,7 +317,7 @@ namespace RallaLix.Model.utils
 		}
 
 
-		public static string PrepareURL(string url)
+		public static string PrepareURL(this string url)
 		{
 			if (!IsEmpty(url))
 			{

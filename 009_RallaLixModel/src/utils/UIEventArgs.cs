@@ -24,6 +24,10 @@ namespace RallaLix.Model.utils
 			MsgId = msgID;
 		}
 
+		public UIEventArgs(uint msgID):this((int)msgID)
+		{
+		}
+
 		public UIEventArgs(int msgID, string message)
 		{
 			MsgId = msgID;

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.CodeDom;
 using System.Web;
 using NorvaLor;
+using DomainBase = RallaLix.Model.utils;
 namespace RallaLix.Model.utils.Options
 {
     [DataContract(Name="ApplicationSettings")]

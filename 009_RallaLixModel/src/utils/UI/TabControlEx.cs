@@ -23,6 +23,11 @@ namespace RallaLix.Model.utils.UI
         public IDialogResultExt Show(bool async, IWin32Window oWner, TypeIcon iCon, params Object[] data)
         {
             IDialogResultExt r = null;
+            if (!async)
+            {
+                return Run(oWner, iCon, data);
+            }
+            show.BeginInvoke(oWner, iCon, data, new AsyncCallback(Ready), show);
             r = new DialogResultExt<object>();
             return r;
         }

@@ -18,7 +18,20 @@ namespace RallaLix.Model.utils.UI
         WARNING,
         MESSAGE,
         QUESTION,
-        NONE
+        NONE,
+        Exit,
+        Reboot,
+        Running,
+        LeavingNetwork,
+        Error = ERROR,
+        Stop = ERROR,
+        Warning = WARNING,
+        Exclamation = WARNING,
+        Alert = WARNING,
+        Message = MESSAGE,
+        Information = MESSAGE,
+        INFO = MESSAGE,
+        Question = QUESTION
     }
 
     public interface IBaseWindow

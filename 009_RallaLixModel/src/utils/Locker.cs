@@ -1,0 +1,65 @@
+using System.Threading;
+
+namespace RallaLix.Model.utils
+{
+    /// <summary>
+    /// A lock over one long activity. Locking raises OnStart, then OnTick every half second with a
+    /// blink flag that alternates; unlocking stops the ticks and raises OnStop. Check blocks while
+    /// locked.
+    /// </summary>
+    public class Locker
+    {
+        public delegate void Tick(object state);
+
+        public event Tick OnStart;
+        public event Tick OnStop;
+        public event Tick OnTick;
+
+        private const int TickInterval = 500;
+
+        private readonly ManualResetEvent unlocked = new ManualResetEvent(true);
+        private Timer timer;
+        private bool isLocked;
+        private bool blink;
+
+        public bool IsLocked
+        {
+            get { return isLocked; }
+            set
+            {
+                lock (unlocked)
+                {
+                    if (isLocked == value)
+                        return;
+                    isLocked = value;
+                    if (value)
+                    {
+                        unlocked.Reset();
+                        timer = new Timer(OnTimer, null, TickInterval, TickInterval);
+                    }
+                    else
+                    {
+                        timer.Dispose();
+                        unlocked.Set();
+                    }
+                }
+                Tick handler = value ? OnStart : OnStop;
+                if (handler != null)
+                    handler(null);
+            }
+        }
+
+        public void Check()
+        {
+            unlocked.WaitOne();
+        }
+
+        private void OnTimer(object state)
+        {
+            Tick handler = OnTick;
+            blink = !blink;
+            if (isLocked && handler != null)
+                handler(blink);
+        }
+    }
+}
