@@ -3,7 +3,6 @@ using System.Xml;
 using System;
 using RallaLix.Model;
 using RallaLix.Model.utils;
-using RallaLix.Model.db;
 
 namespace LeafShareManager.p2p.Share
 {

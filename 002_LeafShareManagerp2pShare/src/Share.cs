@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Xml;
+using RallaLix.Model;
 
 namespace LeafShareManager.p2p.Share
 {
 
-    public abstract class Share
+    public abstract class Share : IShareBase
     {
         private int type;
         private string name = string.Empty;
@@ -125,6 +127,29 @@ namespace LeafShareManager.p2p.Share
             }
             return Boolean;
         }
+
+        /// <summary>
+        /// Each subclass lists IShareBase again with its own members, so these calls reach them.
+        /// </summary>
+        public string NetId
+        {
+            get { return ((IShareBase)this).NetId; }
+            set { ((IShareBase)this).NetId = value; }
+        }
+
+        public void SetData(string data)
+        {
+            ((IShareBase)this).SetData(data);
+        }
+
+        int IShareBase.ShareType { get { return ((IShareBase)this).ShareType; } }
+        string IShareBase.Alias { get { return ((IShareBase)this).Alias; } set { ((IShareBase)this).Alias = value; } }
+        string IShareBase.Path { get { return ((IShareBase)this).Path; } set { ((IShareBase)this).Path = value; } }
+        bool IShareBase.Access { get { return ((IShareBase)this).Access; } set { ((IShareBase)this).Access = value; } }
+        bool IShareBase.Available { get { return ((IShareBase)this).Available; } set { ((IShareBase)this).Available = value; } }
+        ICollection IShareBase.Contacts { get { return ((IShareBase)this).Contacts; } }
+        Hashtable IShareBase.ExtContacts { get { return ((IShareBase)this).ExtContacts; } }
+        string IShareBase.Data { get { return ((IShareBase)this).Data; } }
 
         abstract public string toShareXml();
         abstract public void fromShareXml(string xml);

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 
 using System.Xml;
 
-using LeafSharing;
-
 using RallaLix.Model;
 using RallaLix.Model.utils;
 using RallaLix.Model.Collection;
@@ -552,7 +550,7 @@ namespace LeafShareManager.p2p.Share
           break;
       }
 
-      return path.Substring(startIndex + 1);
+      return Path.GetFileName(path.Substring(startIndex + 1));
     }
 
     #endregion
@@ -587,6 +585,11 @@ namespace LeafShareManager.p2p.Share
         }
     }
 
+    public void RemoveNetwork(string netId)
+    {
+        RemoveNetwork(networks.GetObjectById(netId));
+    }
+
     #endregion Networks
 
     #region Connect/Disconnect
@@ -600,7 +603,8 @@ namespace LeafShareManager.p2p.Share
     {
       UserConnection.SendData(hostName, string.Empty, GetTestedConnectionSymbol());
 
-      return UserConnection.GetConnection(hostName) != null && UserConnection.GetConnection(hostName).WaitOne(Settings.Default.THREAD_SLEEP_10000);
+      UserConnection conn = UserConnection.GetConnection(hostName);
+      return conn != null && conn.WaitOne(Settings.Default.THREAD_SLEEP_10000);
     }
 
     public void CloseConnection(string hostName)
@@ -1461,13 +1465,14 @@ namespace LeafShareManager.p2p.Share
         if (((IShareBase)share).NetId == netId)
         {
           isExists = true;
+          // '+' splits the body, so the data carries it as &#43;, which SetData parses back.
           if (share.Type != 2)
           {
-            data = string.Format("{0}|BODY$type~{1}+sharename~{2}+members~{3}", data, ((int)share.Type).ToString(), share.Name, share.Alist.toXml()); 
+            data = string.Format("{0}|BODY$type~{1}+sharename~{2}+members~{3}+sharedata~{4}", data, ((int)share.Type).ToString(), share.Name, share.Alist.toXml(), ((IShareBase)share).Data.Replace("+", "&#43;")); 
           }
           else
           {
-            data = string.Format("{0}|BODY$type~{1}+sharename~{2}+members~{3}", data, ((int)share.Type).ToString(), share.Name, share.Alist.toXmlExt()); 
+            data = string.Format("{0}|BODY$type~{1}+sharename~{2}+members~{3}+sharedata~{4}", data, ((int)share.Type).ToString(), share.Name, share.Alist.toXmlExt(), ((IShareBase)share).Data.Replace("+", "&#43;")); 
           }
         }
       }

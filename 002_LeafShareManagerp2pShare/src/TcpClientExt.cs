@@ -28,10 +28,15 @@ namespace LeafShareManager.p2p.Share {
         public TcpClientExt(string hostname, int port):base(hostname, port) { 
         }
 
+        private string remoteAddress;
+
         public string RemoteAddress {
             get {
                 // Throws if the socket is not connected, because RemoteEndPoint is then null.
-                string ip = ((System.Net.IPEndPoint)Client.RemoteEndPoint).Address.ToString();
+                // Kept once read, as .NET keeps the endpoint after a failure and Mono does not.
+                if ( remoteAddress == null )
+                    remoteAddress = ((System.Net.IPEndPoint)Client.RemoteEndPoint).Address.ToString();
+                string ip = remoteAddress;
 
                 return ip;
             }

@@ -30,6 +30,8 @@ namespace LeafShareManager.p2p.Share {
         private static ShareManager manager = null; // keep actions
 
         private TcpClientExt client;
+        private string host = string.Empty;
+        private Decoder decoder = Encoding.UTF8.GetDecoder();
 
         private bool IsOffError = false;
         private bool isConnBroken = false;
@@ -247,6 +249,8 @@ namespace LeafShareManager.p2p.Share {
                 IsConnBroken = true;
             } finally {
                 resetCall.Set();
+                if ( GetUserConnection( host ) == this )
+                    RemoveConnection( host );
 
                 // Close runs before WaitAny returns, so no socket outlives this loop.
                 this.Close();
@@ -282,7 +286,7 @@ namespace LeafShareManager.p2p.Share {
         } // SendStream
 
         /// <summary>
-        /// Reads until no more bytes are pending and decodes them as ASCII. One call can therefore
+        /// Reads until no more bytes are pending and decodes them as UTF-8. One call can therefore
         /// join several messages or split one.
         /// </summary>
         private void ReadStream() {
@@ -297,7 +301,8 @@ namespace LeafShareManager.p2p.Share {
 
                 flag = true;
                 int countbyte = client.GetStream().Read( buffer, 0, buffer.Length );
-                indata += Encoding.ASCII.GetString( buffer, 0, countbyte );
+                char[] chars = new char[COUNT_BYTE_READ];
+                indata += new string( chars, 0, decoder.GetChars( buffer, 0, countbyte, chars, 0 ) );
             }
 
             if ( !StringUtils.IsEmpty( indata ) && flag ) {
@@ -383,7 +388,8 @@ namespace LeafShareManager.p2p.Share {
                 Monitor.Enter( connectMap.SyncRoot );
                 // Throws ArgumentException if the address is already in the map. The outgoing path
                 // does not check for this first.
-                connectMap.Add( conn.client.RemoteAddress, conn );
+                conn.host = conn.client.RemoteAddress;
+                connectMap.Add( conn.host, conn );
             } finally {
                 Monitor.PulseAll( connectMap.SyncRoot );
                 Monitor.Exit( connectMap.SyncRoot );
@@ -428,8 +434,10 @@ namespace LeafShareManager.p2p.Share {
         /// without waiting.
         /// </summary>
         public static void Close(string hostname) {
-            if ( ContainsConnection( hostname ) ) {
-                GetUserConnection( hostname ).closeSocket.Set();
+            // Looked up once: a link that drops leaves the map from its own thread.
+            UserConnection conn = GetUserConnection( hostname );
+            if ( conn != null ) {
+                conn.closeSocket.Set();
                 RemoveConnection( hostname );
             }
         } // Close
@@ -439,7 +447,7 @@ namespace LeafShareManager.p2p.Share {
         /// before disposing it.
         /// </summary>
         public static void CloseAll() {
-            foreach ( DictionaryEntry element in connectMap ) {
+            foreach ( DictionaryEntry element in new Hashtable( connectMap ) ) {
                 ((UserConnection)element.Value).closeSocket.Set();
                 ((UserConnection)element.Value).WaitOne(RallaLix.Model.Properties.Settings.Default.THREAD_SLEEP_100);
                 ((UserConnection)element.Value).Close();
@@ -448,11 +456,12 @@ namespace LeafShareManager.p2p.Share {
         } // CloseAll
 
         public static bool SendData(string hostname, string netId, string Data) {
-            if ( ContainsConnection( hostname ) ) {
-                GetUserConnection( hostname ).SetData(Data);
+            UserConnection conn = GetUserConnection( hostname );
+            if ( conn != null ) {
+                conn.SetData(Data);
                 // The network id is recorded so that closing later sends that id a disconnect
                 // request.
-                GetUserConnection( hostname ).NetworkId.Add(netId);
+                conn.NetworkId.Add(netId);
             } else {
                 return false;
             }

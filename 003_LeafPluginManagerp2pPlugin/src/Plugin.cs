@@ -104,8 +104,9 @@ namespace LeafPluginManager.p2p.Plugin
 
 		public void Stop()
 		{
-			// End must make Begin return, or Join blocks forever. Calling Stop before Start fails
-			// because runThread is still null.
+			// End must make Begin return, or Join blocks forever. Calling Stop before Start does
+			// nothing, because runThread is still null.
+			if (runThread == null) return;
 			End();
 			runThread.Join();
 		}
