@@ -18,6 +18,7 @@ using RallaLix.Model.utils;
 using RallaLix.Model.utils.Options;
 using System.Timers;
 using Win32API = RallaLix.Model.utils.Win32API;
+using ServiceType = RallaLix.Model.utils.ServiceType;
 using NorvaLor;
 using ObdaRa.Utils.Options;
 

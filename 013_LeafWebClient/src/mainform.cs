@@ -18,12 +18,15 @@ namespace Leaf.WebClient
     public class mainform : Form
     {
         private const int notifyIconTextLenght = 100;
+        // NotifyIcon.Text takes at most 63 characters: 60 and the ellipsis.
+        private const int notifyIconTextMax = 60;
         private const int transparentId = 1357;
         private const int WM_LBUTTONDOWN = 0x0201;
         private const int WM_RBUTTONDOWN = 0x0204;
         private const int WM_MOUSEWHEEL = 0x020A;
         private SysTrayIconContainer stiContainer;
         private ContextForm context;
+        private MouseHook mouseHook;
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Timer timer;
         private System.Windows.Forms.NotifyIcon notifyIcon;
@@ -174,6 +177,9 @@ namespace Leaf.WebClient
                 this.context.NotifyChange += new EventHandler<StatusChangeEventArgs>(context_NotifyChange);
                 this.context.Loaded += new EventHandler(context_Loaded);
 
+                this.mouseHook = new MouseHook();
+                this.mouseHook.OnMouseHook += new EventHandler<MouseHookEventArgs>(mouseHook_OnMouseHook);
+
                 this.UpdateNotifyText(NorvaLor.Resources.INITIALIZING);
                 this.UpdateNotifyIcon((int)StatusIconType.NotLogged);
 
@@ -208,11 +214,11 @@ namespace Leaf.WebClient
         {
             InvokeHelper.Invoke(this, delegate
             {
-                // Text longer than 100 characters is cut to its first 100 and given an ellipsis. A
+                // Text longer than 60 characters is cut to its first 60 and given an ellipsis. A
                 // null text throws here.
-                if (notify.Length > notifyIconTextLenght)
+                if (notify.Length > notifyIconTextMax)
                 {
-                    notifyIcon.Text = string.Format("{0}...", notify.Substring(0, notifyIconTextLenght));
+                    notifyIcon.Text = string.Format("{0}...", notify.Substring(0, notifyIconTextMax));
                 }
                 else
                 {
