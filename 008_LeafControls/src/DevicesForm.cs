@@ -7,22 +7,13 @@ using System.Windows.Media.Imaging;
 
 using RallaLix.Model.utils.UI;
 using RallaLix.Model.utils;
-using RallaLix.View.Controllers;
 using RallaLix.Model.Properties;
-using RallaLix.Model.Domain;
-using RallaLix.Model.utils.Base;
 
 using NorvaLor;
 using Leaf.Controls;
-using Leaf.Configuration;
 using Leaf.Controls.Drawing;
-using Leaf.Controls.Protocol;
-using CalveMex.Policy;
 using Leaf.WPFControls;
 using Leaf.WPFControls.Protocol;
-using RallaLix.View.Commands;
-using RallaLix.Model.DataManager.Plugins;
-using RallaLix.Model.DataManager;
 using Leaf.WPFControls.Utils;
 
 namespace Leaf.Controls

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using Leaf.Controls.Drawing.EncodingFormats;
 
 namespace Leaf.Controls.Drawing
 {

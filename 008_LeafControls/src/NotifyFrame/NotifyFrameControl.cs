@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using RallaLix.Model.utils;
 
 using RallaLix.Model;
-using RallaLix.Resources;
 using RallaLix.Model.Collection;
 
 #endregion

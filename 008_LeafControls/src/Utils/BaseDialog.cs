@@ -231,5 +231,15 @@ namespace Leaf.Controls.Utils
 		#region Public Events
 		public virtual event System.EventHandler SafetyWindowEvent;
 		#endregion
+
+		#region IBaseWindow Members
+		public IDialogResultExt Show(IWin32Window oWner, TypeIcon iCon, params object[] Data)
+		{
+			if (oWner != null && oWner is Form && ((Form)oWner).Visible)
+				this.StartPosition = FormStartPosition.CenterParent;
+
+			return new DialogResultExt<object>(this.ShowDialog(oWner), null);
+		}
+		#endregion
 	}
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace Leaf.Controls.Utils
+namespace Leaf.Controls.Windows.Forms
 {
     public class DalvaViaListView : ListView
     {

@@ -12,7 +12,12 @@ namespace Leaf.Controls.Utils
         Login,
         Connect,
         UserIdOrPswd,
-        ForwardPort
+        ForwardPort,
+        TextBoxIncorrect,
+        AuthError = UserIdOrPswd,
+        IncorrectData = UserIdOrPswd,
+        WrongPortLink = ForwardPort,
+        WrongSettings = Connect
     }
 
     /// <summary>
@@ -28,7 +33,12 @@ namespace Leaf.Controls.Utils
         Page_Apps_Sett,
         Page_Accs_Sett,
         Page_Conn_Sett,
-        Page_Plug_In
+        Page_Plug_In,
+        FWSetts,
+        AppSett = Page_Apps_Sett,
+        General = Page_Apps_Sett,
+        ConnSetts = Page_Conn_Sett,
+        Network = Page_Conn_Sett
     }
 
 }
