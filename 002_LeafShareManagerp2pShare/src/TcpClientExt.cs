@@ -74,7 +74,7 @@ namespace LeafShareManager.p2p.Share {
         public void Dispose() {
             try {
                 GetStream().Close();
-                Close();
+                Client.Close();
             } catch { } finally {
                 Dispose(true);
             }

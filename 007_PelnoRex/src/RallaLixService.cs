@@ -82,6 +82,7 @@ namespace PelnoRex
 
 		public RallaLixService()
 		{
+			instance = this;
 			try
 			{
 				Initialize();
@@ -119,12 +120,16 @@ namespace PelnoRex
 			hashtable["connectionTimeout"] = -1;
 			hashtable["retryCount"] = ReiterationNumber;
 
+			Hashtable providerProps = new Hashtable();
+			providerProps["typeFilterLevel"] = hashtable["typeFilterLevel"];
+
 			client = new IpcChannel(hashtable, 
-				new BinaryClientFormatterSinkProvider(hashtable, null),
-				new BinaryServerFormatterSinkProvider(hashtable, null));
+				new BinaryClientFormatterSinkProvider(providerProps, null),
+				new BinaryServerFormatterSinkProvider(providerProps, null));
 
 			ChannelServices.RegisterChannel(client, false);
-			RemotingConfiguration.RegisterWellKnownClientType(new WellKnownClientTypeEntry(typeof(ILeafBaseService), serverURI));
+			if (RemotingConfiguration.IsWellKnownClientType(typeof(ILeafBaseService)) == null)
+				RemotingConfiguration.RegisterWellKnownClientType(new WellKnownClientTypeEntry(typeof(ILeafBaseService), serverURI));
 		}
 		#endregion
 		#region IRallaLixService Members
@@ -135,7 +140,7 @@ namespace PelnoRex
 			{
 				SafetyWindowShower<ProgressForm> pn = new SafetyWindowShower<ProgressForm>();
 
-				DialogResultExt<object> unr = pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
+				DialogResultExt<object> unr = (DialogResultExt<object>) pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
 					new object[] {  NorvaLor.Resources.INITIALIZING_CAPTION,
 									NorvaLor.Resources.INITIALIZING,
 									new TaskDelegate( InitializeLeafClientUnderUserSession ), true } );
@@ -173,7 +178,7 @@ namespace PelnoRex
 
 					if ( this.rt.IsP2PConnected( uri ) )
 					{
-						DialogResultExt<object> brez = pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
+						DialogResultExt<object> brez = (DialogResultExt<object>) pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
 							new object[] { NorvaLor.Resources.OPENING_CAPTION,
 											NorvaLor.Resources.OPENING, 
 											new TaskDelegate( OpenURLInternal ), uri } );
@@ -220,7 +225,7 @@ namespace PelnoRex
 			{
 				SafetyWindowShower<ProgressForm> pn = new SafetyWindowShower<ProgressForm>();
 
-				DialogResultExt<object> unr = pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
+				DialogResultExt<object> unr = (DialogResultExt<object>) pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
 					new object[] {  NorvaLor.Resources.INITIALIZING_CAPTION,
 									NorvaLor.Resources.INITIALIZING,
 									new TaskDelegate( InitializeLeafClientUnderUserSession ), true } );
@@ -271,7 +276,7 @@ namespace PelnoRex
 						return false;
 					}
 
-					DialogResultExt<object> brez = pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
+					DialogResultExt<object> brez = (DialogResultExt<object>) pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
 						new object[] { NorvaLor.Resources.OPENING_CAPTION,
 										NorvaLor.Resources.OPENING, 
 										new TaskDelegate( OpenURLInternal ), uri } );
@@ -348,7 +353,7 @@ namespace PelnoRex
 			{
 				SafetyWindowShower<ProgressForm> pn = new SafetyWindowShower<ProgressForm>();
 
-				DialogResultExt<object> unr = pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
+				DialogResultExt<object> unr = (DialogResultExt<object>) pn.Show( new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
 					new object[] {  NorvaLor.Resources.INITIALIZING_CAPTION,
 									NorvaLor.Resources.INITIALIZING,
 									new TaskDelegate( InitializeLeafClientUnderUserSession ), uri } );
@@ -362,7 +367,7 @@ namespace PelnoRex
 
 				if ( null != this.rt )
 				{
-					DialogResultExt<object> unr1 = pn.Show(	new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
+					DialogResultExt<object> unr1 = (DialogResultExt<object>) pn.Show(	new Win32Window( new IntPtr( hwnd ) ), TypeIcon.Running,
 															new object[] {  NorvaLor.Resources.REGISTERING_CAPTION,
 																			NorvaLor.Resources.REGISTERING, 
 																			new TaskDelegate( RunCommandInternal ),

@@ -149,15 +149,16 @@ namespace ObdaRa.Utils
 		{
 			try
 			{
-				// FBGames
-				if (! IsValideTbl(NewTBList.NewTBName1))
+				// FBGames, RDHash
+				foreach (string tbName in new string[] { NewTBList.NewTBName1, NewTBList.NewTBName3 })
+				if (! IsValideTbl(tbName))
 				{
-					string cmd = @"CREATE TABLE " + NewTBList.NewTBName1 + @" (";
+					string cmd = @"CREATE TABLE " + tbName + @" (";
 					
-					for (int i = 0; i < tbList[NewTBList.NewTBName1].Lenght; i++)
+					for (int i = 0; i < tbList[tbName].Lenght; i++)
 					{
-						cmd += @"" + tbList[NewTBList.NewTBName1][i][0] + @" " + tbList[NewTBList.NewTBName1][i][1] + 
-							   (i + 1 < tbList[NewTBList.NewTBName1].Lenght ?  @", " : @" ");
+						cmd += @"" + tbList[tbName][i][0] + @" " + tbList[tbName][i][1] + 
+							   (i + 1 < tbList[tbName].Lenght ?  @", " : @" ");
 					}
 
 					cmd += @");";
@@ -778,6 +779,59 @@ namespace ObdaRa.Utils
 			catch{}
 		}
 
+		/// <summary>
+		/// The alias last set for the user, or an empty string.
+		/// </summary>
+		public string GetAlias(string userId)
+		{
+			try
+			{
+				string commandString = "SELECT RDHash.Alias FROM RDHash WHERE RDHash.User_ID = @userId;";
+
+				OleDbCommand commandSource = new OleDbCommand(commandString, oledbconn);
+				commandSource.Parameters.AddWithValue("@userId", userId ?? string.Empty);
+				OleDbDataAdapter adapter = new OleDbDataAdapter();
+				adapter.SelectCommand = commandSource;
+
+				DataTable aliasTable = new DataTable(NewTBList.NewTBName3);
+				adapter.Fill(aliasTable);
+
+				return aliasTable.Rows.Count != 0 ? aliasTable.Rows[0]["Alias"].ToString() : string.Empty;
+			}
+			catch
+			{
+				return string.Empty;
+			}
+		}
+
+		/// <summary>
+		/// Updates the user's row, or inserts one when there is none. Parameters are in the same
+		/// order in both statements.
+		/// </summary>
+		public void SetAlias(string userId, string netId, string alias)
+		{
+			try
+			{
+				string cmd = "UPDATE RDHash SET Network_ID = @netId, Alias = @alias WHERE User_ID = @userId;";
+
+				OleDbCommand commandSource = new OleDbCommand(cmd, oledbconn);
+				commandSource.Parameters.AddWithValue("@netId", netId ?? string.Empty);
+				commandSource.Parameters.AddWithValue("@alias", alias ?? string.Empty);
+				commandSource.Parameters.AddWithValue("@userId", userId ?? string.Empty);
+
+				if (commandSource.ExecuteNonQuery() == 0)
+				{
+					commandSource.CommandText = "INSERT INTO RDHash ( Network_ID, Alias, User_ID ) VALUES (@netId, @alias, @userId);";
+					commandSource.ExecuteNonQuery();
+				}
+			}
+			catch(Exception ex)
+			{
+				Configuration.ToConsole("DBConnection.SetAlias, Exception: {0}", 
+										ex.Message);
+			}
+		}
+
 		private DataTable CreateDataTable()
 		{
 			DataTable msgTable = new DataTable("Messages");
@@ -815,6 +869,7 @@ namespace ObdaRa.Utils
 	{
 		public const string NewTBName1 = "FBGames";
 		public const string NewTBName2 = "FBNetworks";
+		public const string NewTBName3 = "RDHash";
 
 		private Hashtable fields = new Hashtable();
 
@@ -824,6 +879,8 @@ namespace ObdaRa.Utils
 													new string[]{"CHAR", "CHAR", "MEMO"});
 			fields[NewTBName2] = new FieldContayner(new string[]{"User_ID", "Network_ID"},
 													new string[]{"CHAR", "CHAR"});
+			fields[NewTBName3] = new FieldContayner(new string[]{"User_ID", "Network_ID", "Alias"},
+													new string[]{"CHAR", "CHAR", "CHAR"});
 		}
 
 		public FieldContayner this [string idx]

@@ -41,6 +41,12 @@ namespace ObdaRa.Utils
             Init(addappdata);
         }
 
+        protected DalvaViaConfiguration(bool isWritable, bool addappdata, string appName, string appDataDir, string logName)
+            : base(isWritable, addappdata, appName, appDataDir, logName)
+        {
+            Init(addappdata);
+        }
+
         protected void Init(bool addappdata)
         {
             userSettings = new UserSettings();
@@ -62,6 +68,12 @@ namespace ObdaRa.Utils
             // Only the first call creates the instance; later addappdata values are ignored.
             if (instance == null)
                 instance = new DalvaViaConfiguration(addappdata);
+        }
+
+        public static new void Initialize(bool isWritable, bool addappdata, string appName, string appDataDir, string logName)
+        {
+            if (instance == null)
+                instance = new DalvaViaConfiguration(isWritable, addappdata, appName, appDataDir, logName);
         }
 
         public static new DalvaViaConfiguration Instance
@@ -134,7 +146,7 @@ namespace ObdaRa.Utils
             return splitedName;
         }
 
-        public bool StartExplorer(string uri, bool useOpenProc, int WaitForInputIdleMSec, out string message)
+        public override bool StartExplorer(string uri, bool useOpenProc, int WaitForInputIdleMSec, out string message)
         {
             Configuration.ToConsole("StartExplorer In...");
             try

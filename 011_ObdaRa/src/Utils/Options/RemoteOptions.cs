@@ -40,16 +40,27 @@ namespace ObdaRa.Utils.Options
 
         protected IP2PData p2pData;
         [DataMember(Name = "P2POptions")]
-        public IP2PData P2POptions
+        public IAgentP2PData P2POptions
         {
             get
             {
-                return p2pData;
+                return (IAgentP2PData)p2pData;
             }
             set
             {
                 p2pData = value;
             }
+        }
+
+        IP2PData IRemoteOptions.P2POptions
+        {
+            get { return p2pData; }
+            set { p2pData = value; }
+        }
+
+        public new IAgentAppData AppOptions
+        {
+            get { return (IAgentAppData)appData; }
         }
 
         public RemoteOptions()
@@ -60,14 +71,15 @@ namespace ObdaRa.Utils.Options
         }
 
         /// <summary>
-        /// Replaces whatever the base XML constructor assigned with fresh defaults.
+        /// Replaces what the base XML constructor assigned with the agent parts, read from the same
+        /// legacy node.
         /// </summary>
         public RemoteOptions(XmlNode doc)
             : base(doc)
         {
-            this.p2pData = new AgentP2PData();
-            this.appData = new AgentAppData();
-            this.proxyData = new AgentNetProxyData();
+            this.p2pData = new AgentP2PData(doc);
+            this.appData = new AgentAppData(doc);
+            this.proxyData = new AgentNetProxyData(doc);
         }
 
         /// <summary>
