@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using ObdaRa.Utils.Options;
 using RallaLix.Model.utils;
+using RallaLix.Model.utils.Options;
 using Xunit;
 
 public class LeafRegasmTests
@@ -75,9 +76,10 @@ public class LeafRegasmTests
         Assert.Equal(0, Main("/readydrop /rdfolder=" + first + " /rdshrtenable=1;", "/readydrop /rdfolder=" + second));
 
         Assert.True(Directory.Exists(first) && Directory.Exists(second));
-        string dir = Configuration.Instance.ApplicationData;
-        Assert.Contains(second, File.ReadAllText(Path.Combine(dir, RallaLix.Model.Properties.Settings.Default.APP_CLOUD_OPTIONS)));
-        Assert.Contains(second, File.ReadAllText(Path.Combine(dir, RallaLix.Model.Properties.Settings.Default.APP_OPTIONS)));
+        // Each option set is saved where it was first loaded from.
+        FieldInfo file = typeof(BaseOptions).GetField("optionsFilePath", BindingFlags.NonPublic | BindingFlags.Instance);
+        Assert.Contains(second, File.ReadAllText((string)file.GetValue(CloudOptions.Instance)));
+        Assert.Contains(second, File.ReadAllText((string)file.GetValue(RemoteOptions.Instance)));
         // rdshrtenable=1 from the first group still holds for the second.
         Assert.True(RemoteOptions.Instance.AppOptions.EnableReadyDropFolder);
     }
