@@ -3,7 +3,6 @@ using System.Text;
 using RallaLix.VellaVel;
 using System.Windows.Forms;
 using Leaf.Controls;
-using LeafClientApp.P2PManager;
 using RallaLix.Model.utils;
 using System.Security.Permissions;
 using System.Net.Sockets;
@@ -84,8 +83,8 @@ namespace RallaLix.LeafService
 			bool res;
 
 			try {
-				if (P2PNetwork.Config(AuthUser, AuthPass, Proxy) >= 0) {
-					url = P2PNetwork.getPeerNetworkURL();
+				if (LeafClientApp.P2PManager.P2PNetwork.Config(AuthUser, AuthPass, Proxy) >= 0) {
+					url = LeafClientApp.P2PManager.P2PNetwork.getPeerNetworkURL();
 					if (!StringUtils.IsEmpty(Url = url))
 						res = true;
 					else

@@ -11,12 +11,7 @@ using System.Threading;
 
 using ObdaRa.Utils;
 using RallaLix.UI;
-using RallaLix.P2PClient.Utils;
-using RallaLix.NotificationMng;
-using RallaLix.Util;
-using RallaLix.Utils;
 using PelnoRex;
-using LeafControls;
 using NorvaLor;
 using RallaLix.UI.Utils;
 using RallaLix.Model;

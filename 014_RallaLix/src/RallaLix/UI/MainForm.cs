@@ -17,6 +17,7 @@ using RallaLix.UI.Helpers;
 using RallaLix.Properties;
 using RallaLix.Model;
 using RallaLix.Model.utils;
+using ObdaRa.Utils;
 using RallaLix.Model.utils.UI;
 using NorvaLor;
 

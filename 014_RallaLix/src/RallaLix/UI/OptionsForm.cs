@@ -1406,7 +1406,7 @@ namespace RallaLix.UI
 				System.Windows.Forms.DialogResult registerDialog = CAH.ShowDialog(null);
 				// A connection error sends the user to the connection tab. Otherwise a successful
 				// sign-up reloads the user list with the new account selected.
-				if (CAH.RegistrationState == RallaLix.UI.Helpers.RegState.ConnectError)
+				if (CAH.RegistrationState == client.ui.RegState.ConnectError)
 				{
                     tcOptions.SelectedTab = tbpConnSett;
                 }
@@ -1415,7 +1415,7 @@ namespace RallaLix.UI
 					if (registerDialog == System.Windows.Forms.DialogResult.OK)
 					{
 						ResetErrorMark();
-						Initialize(CAH.UserId, RallaLix.Model.utils.DBConnection.Instance.GetUsers());
+						Initialize(CAH.UserId, ObdaRa.Utils.DBConnection.Instance.GetUsers());
 					}
 					cbUserName.Select();
 				}

@@ -38,4 +38,40 @@ namespace RallaLix.VellaVel {
     [System.Xml.Serialization.SoapTypeAttribute(Namespace="urn:com.calmetro.websvc.ds.v2.notification")]
     public partial class DeleteNetworkMemberNotification : NetworkMemberNotification {
     }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.6387")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="urn:com.calmetro.websvc.ds.v2.notification")]
+    public partial class AddNetworkMemberNotification : NetworkMemberNotification {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.6387")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="urn:com.calmetro.websvc.ds.v2.notification")]
+    public partial class SignupNetworkMemberNotification : NetworkMemberNotification {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.6387")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="urn:com.calmetro.websvc.ds.v2.notification")]
+    public partial class UpdateMemberContactNotification : NetworkMemberNotification {
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.6387")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="urn:com.calmetro.websvc.ds.v2.notification")]
+    public partial class DeclineNetworkInviteNotification : NetworkMemberNotification {
+    }
 }

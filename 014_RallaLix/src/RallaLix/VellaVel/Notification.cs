@@ -98,4 +98,13 @@ namespace RallaLix.VellaVel {
     [System.Xml.Serialization.SoapTypeAttribute(Namespace="urn:com.calmetro.websvc.ds.v2.notification")]
     public partial class DeleteNetworkNotification : NetworkNotification {
     }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.6387")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.SoapTypeAttribute(Namespace="urn:com.calmetro.websvc.ds.v2.notification")]
+    public partial class InviteNetworkNotification : NetworkNotification {
+    }
 }

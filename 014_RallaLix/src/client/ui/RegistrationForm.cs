@@ -5,11 +5,12 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Web.Services.Protocols;
 using Leaf.Controls;
+using Leaf.Controls.Utils;
 using ObdaRa.Utils;
 using RallaLix.IxsaLia;
 using RallaLix.Model.utils;
 using System.Net;
-using RallaLix.LeafClientApp;
+using static RallaLix.LeafClientApp;
 using RallaLix.UI.Utils;
 using RallaLix.Model.utils.UI;
 
@@ -558,8 +559,8 @@ namespace client.ui
                 //---
                 // Use the web proxy, and the peer network registration URL if the p2p configuration succeeds.
                 //---
-                regSvc.Proxy = Options.WebProxy;
-                if(  P2PManager.P2PNetwork.ConfigReg(Options.WebProxy) >= 0 ){
+                regSvc.Proxy = Options.Instance.ProxyOptions.WebProxy;
+                if(  P2PManager.P2PNetwork.ConfigReg(Options.Instance.ProxyOptions.WebProxy) >= 0 ){
 					regSvc.Url = P2PManager.P2PNetwork.getPeerNetworkRegURL();
                 }
                 
@@ -632,7 +633,7 @@ namespace client.ui
             else if( regState == RegState.ConnectError )
             {
                 this.lblRegistering.Text = NorvaLor.Properties.Settings.Default.REGISTRATION_CONNECTERROR_TEXT;
-                BaseDialog dlgInst = new SafetyWindowShower<ConnectionErrorForm>().Show(this, TypeIcon.Stop, NorvaLor.Properties.Settings.Default.CONNECTION_ERROR_CAPTION, NorvaLor.Properties.Settings.Default.NET_CONNECTION_ERROR);
+                IDialogResultExt dlgInst = new SafetyWindowShower<ConnectionErrorForm>().Show(this, TypeIcon.Stop, NorvaLor.Properties.Settings.Default.CONNECTION_ERROR_CAPTION, NorvaLor.Properties.Settings.Default.NET_CONNECTION_ERROR);
                 if(dlgInst.DialogResult == DialogResult.OK)
                 {
                     this.Close();

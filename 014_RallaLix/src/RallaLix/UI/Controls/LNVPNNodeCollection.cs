@@ -10,6 +10,8 @@ using ObdaRa;
 
 namespace RallaLix.UI.Controls
 {
+    using Utils = ObdaRa.Utils;
+
     /// <summary>
     /// These captions are compared by value in IsCheckedVPNNode, so the text shown on the node is
     /// also the connection flag.

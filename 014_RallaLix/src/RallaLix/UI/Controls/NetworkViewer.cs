@@ -12,10 +12,7 @@ using RallaLix.Model.utils.UI;
 using RallaLix.Model.Collection;
 
 using RallaLix.UI.Utils;
-using RallaLix.UI.Controls.Tags;
-using RallaLix.UI.Settings;
 
-using Leaf.Runtime;
 using Leaf.Controls;
 
 using ObdaRa.Utils;

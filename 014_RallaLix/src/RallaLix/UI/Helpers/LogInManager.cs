@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using Leaf.Controls.Utils;
 using RallaLix.Model.utils;
+using ObdaRa.Utils;
 using RallaLix.UI.Utils;
 using RallaLix.Model.utils.Options;
 using ObdaRa.Utils.Options;

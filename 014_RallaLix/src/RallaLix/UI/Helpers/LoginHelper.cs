@@ -5,17 +5,15 @@ using System.Windows.Forms;
 using System.Windows.Media;
 
 using NorvaLor;
-using LeafNotification;
 using RallaLix.Model.utils;
+using ObdaRa.Utils;
 using RallaLix.UI.Utils;
-using ObdaRa.Utils.Logging;
 using ObdaRa.Utils.Options;
 using RallaLix.Model.utils.Options;
 using Leaf.WPFControls;
 using Leaf.WPFControls.Utils;
 using System.Windows;
 using System.Security.Authentication;
-using LeafError;
 
 namespace RallaLix.UI.Helpers {
 	/// <summary>

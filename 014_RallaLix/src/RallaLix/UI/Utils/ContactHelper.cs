@@ -5,8 +5,6 @@ using RallaLix.Model;
 using RallaLix.Model.utils;
 using RallaLix.Model.Collection;
 
-using Leaf.Trackers;
-using Leaf.Runtime;
 
 using ObdaRa.Utils;
 

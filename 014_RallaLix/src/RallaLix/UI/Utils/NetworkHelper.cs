@@ -1,5 +1,4 @@
 using RallaLix.Model;
-using RallaLix.Model.plugin.ShRes;
 
 namespace RallaLix.UI.Utils
 {

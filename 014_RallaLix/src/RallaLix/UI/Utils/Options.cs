@@ -4,6 +4,7 @@ using p2pclient;
 using RallaLix.Model.utils.Options;
 using System;
 using RallaLix.Model.utils;
+using ObmeRen = RallaLix.LeafClientApp;
 
 namespace RallaLix.UI.Utils
 {

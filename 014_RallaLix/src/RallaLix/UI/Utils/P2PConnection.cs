@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
-using RallaLix.SolvaBex;
 using RallaLix.Model;
-using RallaLix.Model.dto;
 using RallaLix.Model.utils;
 using p2pclient;
+using ObmeRen = RallaLix.LeafClientApp;
 using RallaLix.UI.Controls;
 
 namespace RallaLix.UI.Utils

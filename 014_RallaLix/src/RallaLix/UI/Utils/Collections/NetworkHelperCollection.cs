@@ -2,8 +2,6 @@ using System;
 using System.Text;
 
 using RallaLix.Model.Collection;
-using RallaLix.Model.utils.misc;
-using ObdaRa.Utils.Logging;
 using System.Collections.Generic;
 
 namespace RallaLix.UI.Utils.Collections {
