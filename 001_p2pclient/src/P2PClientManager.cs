@@ -234,6 +234,7 @@ namespace p2pclient
         /// </summary>
         public int Start(string name, string passwd, P2PListener p2pListener, P2PAdapterListener p2pAdapterListener)
         {
+            int rc = -1;
             try
             {
                 // fDeleteOld is false because a freshly allocated block holds no earlier structure
@@ -242,11 +243,11 @@ namespace p2pclient
                 Marshal.StructureToPtr(p2pListener, addrP2PListener, false);
                 addrP2PAdapterListener = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(P2PAdapterListener)));
                 Marshal.StructureToPtr(p2pAdapterListener, addrP2PAdapterListener, false);
-                return start_p2p_alstnr(name, passwd, addrP2PListener, addrP2PAdapterListener);
+                return rc = start_p2p_alstnr(name, passwd, addrP2PListener, addrP2PAdapterListener);
             }
             finally
             {
-                isp2pStarted = true;
+                isp2pStarted = rc >= 0;
             }
         }
         /// <summary>
@@ -255,6 +256,7 @@ namespace p2pclient
         /// </summary>
         public int Start(string name, string passwd, P2PLicense p2pLicense, P2PListener p2pListener, P2PAdapterListener p2pAdapterListener)
         {
+            int rc = -1;
             try
             {
                 addrP2PLicense = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(P2PLicense)));
@@ -263,11 +265,11 @@ namespace p2pclient
                 Marshal.StructureToPtr(p2pListener, addrP2PListener, false);
                 addrP2PAdapterListener = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(P2PAdapterListener)));
                 Marshal.StructureToPtr(p2pAdapterListener, addrP2PAdapterListener, false);
-                return start_p2p_alstnr_lkey(name, passwd, addrP2PLicense, addrP2PListener, addrP2PAdapterListener);
+                return rc = start_p2p_alstnr_lkey(name, passwd, addrP2PLicense, addrP2PListener, addrP2PAdapterListener);
             }
             finally
             {
-                isp2pStarted = true;
+                isp2pStarted = rc >= 0;
             }
         }
         /// <summary>
@@ -629,7 +631,11 @@ namespace p2pclient
         }
         public int CloseConn(string peerName)
         {
-            return 0;
+            if (!isp2pStarted)
+            {
+                return -1;
+            }
+            return close_p2pconn(peerName);
         }
         /// <summary>
         /// Same contract as GetIp(): empty when no session is started, null on a negative native
@@ -642,7 +648,7 @@ namespace p2pclient
                 return string.Empty;
             }
             String ip = null;
-            StringBuilder ipString = new StringBuilder();
+            StringBuilder ipString = new StringBuilder(48);
             int ret = get_ip_p2pconn(peerName, ipString);
             if (ret >= 0)
             {

@@ -131,7 +131,9 @@ namespace RallaLix
             // Handle P2P errors     //
             if (!b)
             {
-                new SafetyWindowShower<Leaf.Controls.ConnectionErrorForm>().Show(null,
+                SafetyWindowShower<Leaf.Controls.ConnectionErrorForm> shower = new SafetyWindowShower<Leaf.Controls.ConnectionErrorForm>();
+                shower.SafetyWindowEvent += new EventHandler(form_SafetyWindowEvent);
+                shower.Show(null,
                                              TypeIcon.Warning,
                                              NorvaLor.Resources.DEFAULT_CAPTION,
                                              NorvaLor.Resources.P2P_STARTING_ERROR,

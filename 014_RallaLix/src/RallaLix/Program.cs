@@ -160,6 +160,7 @@ namespace RallaLix
                                                                    NorvaLor.Resources.DEFAULT_CAPTION,
                                                                    NorvaLor.Resources.P2P_START_ERROR);
                     ((IAgentAppData)Options.Instance.AppOptions).SessionInfo.RestartCounter = 0;
+                    Options.Instance.SaveOptions();
                     return;
                 }
 
@@ -466,8 +467,16 @@ namespace RallaLix
             catch { }
         }
 
+        /// <summary>
+        /// An automatic restart is counted, so the guard in Main stops a restart loop.
+        /// </summary>
         private static void RestartApp(Boolean autologin)
         {
+            if (autologin)
+            {
+                ((IAgentAppData)Options.Instance.AppOptions).SessionInfo.RestartCounter++;
+                Options.Instance.SaveOptions();
+            }
             ThreadHelper.RestartApp(autologin);
         }
 

@@ -57,7 +57,9 @@ namespace RallaLix.LeafService
 				serverProvider["clientConnectionLimit"] = 100;
 				serverProvider["connectionTimeout"] = -1;
 				serverProvider["retryCount"] = 10;
-				serverChannel = new IpcChannel(serverProvider, new BinaryClientFormatterSinkProvider(serverProvider, null), new BinaryServerFormatterSinkProvider(serverProvider, null));
+				Hashtable providerProps = new Hashtable();
+				providerProps["typeFilterLevel"] = serverProvider["typeFilterLevel"];
+				serverChannel = new IpcChannel(serverProvider, new BinaryClientFormatterSinkProvider(providerProps, null), new BinaryServerFormatterSinkProvider(providerProps, null));
 				ChannelServices.RegisterChannel(serverChannel, false);
 
 				//Register this service type.

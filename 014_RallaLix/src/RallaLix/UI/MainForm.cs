@@ -123,7 +123,7 @@ namespace RallaLix.UI {
 
             if (LeafClientApp.Locker != null) {
                 if (LeafClientApp.Locker.LoginLocker != null) {
-                    LeafClientApp.Locker.LoginLocker.OnStart -= P2PLocker_OnStart;
+                    LeafClientApp.Locker.LoginLocker.OnStart -= LoginLocker_OnStart;
                     LeafClientApp.Locker.LoginLocker.OnTick -= P2PLocker_OnTick;
                     LeafClientApp.Locker.LoginLocker.OnStop -= P2PLocker_OnStop;
                 }
@@ -266,6 +266,7 @@ namespace RallaLix.UI {
             this.miCon_OpenFolder,
             this.miCon_OpenReadyDROP,
             this.miCon_DalvaViaAdmin,
+            this.miCon_LeaveDevice,
             this.miCon_Separator1,
             this.miCon_Properties,
             this.miCon_About,
@@ -714,7 +715,7 @@ namespace RallaLix.UI {
                 // While the connection-error icon is paired, a click shows the error instead of
                 // the device window.
                 if (stiContainer.GetPairedItem() == (int)IconState.Error) {
-                    this.ShowError(NorvaLor.Resources.NET_CONNECTION_ERROR, (int)IconState.Error);
+                    this.ShowError(NorvaLor.Resources.NET_CONNECTION_ERROR, (int)TypeIcon.Error);
                     return;
                 }
                 
@@ -959,7 +960,7 @@ namespace RallaLix.UI {
             this.loginManager.SetStatus(LogInState.LoginError);
 
             // Quiet start never opens dialogs.
-            if (LeafClientApp.StartAppType != StartAppType.QUIET && DialogResult.OK == loginManager.ShowOptions(null, TabFocus.General, LogInError.IncorrectData)) {
+            if ((LeafClientApp.StartAppType & StartAppType.QUIET) != StartAppType.QUIET && DialogResult.OK == loginManager.ShowOptions(null, TabFocus.General, LogInError.IncorrectData)) {
 				this.LogIn(loginManager.UserId, loginManager.Password);
             }
         }
@@ -974,7 +975,7 @@ namespace RallaLix.UI {
             }
 
             this.loginManager.SetStatus(LogInState.Unlogged);
-            if (LeafClientApp.StartAppType != StartAppType.QUIET) {
+            if ((LeafClientApp.StartAppType & StartAppType.QUIET) != StartAppType.QUIET) {
                 ShowConnError();
             }
         }
@@ -1312,8 +1313,12 @@ namespace RallaLix.UI {
 			}
 		}
 
+		/// <summary>
+		/// Credentials confirmed here are a login the user asked for.
+		/// </summary>
 		private bool CanLogIn() {
-			return DialogResult.OK == loginManager.ShowOptions(null, TabFocus.General, LogInError.None);
+			loginManager.ForceLogIn = DialogResult.OK == loginManager.ShowOptions(null, TabFocus.General, LogInError.None);
+			return loginManager.ForceLogIn;
 		}
 
         /// <summary>

@@ -1,0 +1,593 @@
+// Stand-in for the product's servers (which can't be had here): what the services do to the kept
+// data. Every operation takes the one lock; every change is saved to the data file before it returns.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using RallaLix.VellaVel;
+
+namespace Backend
+{
+    class Store
+    {
+        private static readonly StringComparer Names = StringComparer.OrdinalIgnoreCase;
+
+        private readonly object sync = new object();
+        private readonly string path;
+        private readonly Data data;
+
+        public Store(string path)
+        {
+            this.path = path;
+            data = Data.Load(path);
+        }
+
+        public static string Sha1Hex(string text)
+        {
+            using (var sha = SHA1.Create())
+            {
+                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(text));
+                return string.Concat(hash.Select(b => b.ToString("x2")));
+            }
+        }
+
+        // A password as the client sends it to the services: the SHA-1 hex of the plain one. Anything
+        // else is taken as a plain password and hashed.
+        private static string StoredPassword(string password)
+        {
+            if (password != null && password.Length == 40 && password.All(Uri.IsHexDigit))
+            {
+                return password.ToLowerInvariant();
+            }
+            return Sha1Hex(password ?? "");
+        }
+
+        private void Save()
+        {
+            data.Save(path);
+        }
+
+        private UserRecord FindUser(string username)
+        {
+            return data.Users.FirstOrDefault(u => Names.Equals(u.Username, username));
+        }
+
+        private UserRecord GetUser(string username)
+        {
+            UserRecord u = FindUser(username);
+            if (u == null)
+            {
+                throw new ServiceException("unknown user: " + username);
+            }
+            return u;
+        }
+
+        private NetworkRecord GetNetworkRecord(long id)
+        {
+            NetworkRecord n = data.Networks.FirstOrDefault(x => x.Id == id);
+            if (n == null)
+            {
+                throw new ServiceException("unknown network: " + id);
+            }
+            return n;
+        }
+
+        private static MemberRecord FindMember(NetworkRecord n, string username)
+        {
+            return n.Members.FirstOrDefault(m => Names.Equals(m.Username, username));
+        }
+
+        private static MemberRecord GetMember(NetworkRecord n, string username)
+        {
+            MemberRecord m = FindMember(n, username);
+            if (m == null)
+            {
+                throw new ServiceException(username + " is not a member of network " + n.Id);
+            }
+            return m;
+        }
+
+        private Contact ToContact(UserRecord u, int inviteKind)
+        {
+            return new Contact
+            {
+                id = u.Id, username = u.Username, fname = u.Fname, lname = u.Lname, email = u.Email,
+                alias = u.Alias, type = 0, userStatus = inviteKind
+            };
+        }
+
+        private Member ToMember(MemberRecord m)
+        {
+            UserRecord u = FindUser(m.Username);
+            Contact c = u != null ? ToContact(u, m.InviteKind) : new Contact { username = m.Username, type = 0, userStatus = m.InviteKind };
+            return new Member { contact = c, status = m.Status };
+        }
+
+        private Network ToNetwork(NetworkRecord n)
+        {
+            return new Network
+            {
+                id = n.Id, name = n.Name, owner = n.Owner, type = n.Type, access = n.Access,
+                members = n.Members.Select(ToMember).ToArray()
+            };
+        }
+
+        private void Notify(string recipient, NotificationType type, long network, string member)
+        {
+            data.Notifications.Add(new NotificationRecord
+            {
+                Id = ++data.LastNotificationId, Recipient = recipient, Type = (int)type, Network = network, Member = member
+            });
+        }
+
+        // Notifies every member of the network except those named.
+        private void NotifyMembers(NetworkRecord n, NotificationType type, string member, params string[] except)
+        {
+            foreach (MemberRecord m in n.Members)
+            {
+                if (!except.Any(e => Names.Equals(e, m.Username)))
+                {
+                    Notify(m.Username, type, n.Id, member);
+                }
+            }
+        }
+
+        // ---- users ----
+
+        // The user's name as kept when the password (plain) is right, null otherwise.
+        public string Authenticate(string username, string password)
+        {
+            lock (sync)
+            {
+                UserRecord u = FindUser(username);
+                return u != null && u.PasswordSha1 == Sha1Hex(password ?? "") ? u.Username : null;
+            }
+        }
+
+        public void Register(string username, string password, string fname, string lname, string email, string alias)
+        {
+            lock (sync)
+            {
+                CreateUser(username, password, fname, lname, email, alias);
+                Save();
+            }
+        }
+
+        private UserRecord CreateUser(string username, string password, string fname, string lname, string email, string alias)
+        {
+            username = username?.Trim();
+            if (string.IsNullOrEmpty(username))
+            {
+                throw new ServiceException("the user name is empty");
+            }
+            if (username.IndexOfAny(new[] { '\t', '\n', '\r', ':' }) >= 0)
+            {
+                throw new ServiceException("the user name holds a character that is not allowed");
+            }
+            if (FindUser(username) != null)
+            {
+                throw new ServiceException("the user name is taken: " + username);
+            }
+            if (string.IsNullOrEmpty(password))
+            {
+                throw new ServiceException("the password is empty");
+            }
+            var u = new UserRecord
+            {
+                Id = ++data.LastUserId, Username = username, PasswordSha1 = StoredPassword(password),
+                Fname = fname, Lname = lname, Email = email, Alias = alias
+            };
+            data.Users.Add(u);
+            return u;
+        }
+
+        public void CheckSelf(string caller, string username)
+        {
+            lock (sync)
+            {
+                GetUser(username);
+                if (!Names.Equals(caller, username))
+                {
+                    throw new ServiceException("authenticated as " + caller + ", not as " + username);
+                }
+            }
+        }
+
+        public Contact GetContact(string username)
+        {
+            lock (sync)
+            {
+                return ToContact(GetUser(username), 0);
+            }
+        }
+
+        public Contact[] LookupContacts(Contact pattern)
+        {
+            lock (sync)
+            {
+                if (pattern == null)
+                {
+                    return new Contact[0];
+                }
+                return data.Users.Select(u => ToContact(u, 0)).Where(c =>
+                    Matches(pattern.username, c.username) && Matches(pattern.fname, c.fname) && Matches(pattern.lname, c.lname)
+                    && Matches(pattern.email, c.email) && Matches(pattern.alias, c.alias)
+                    && (pattern.id == null || pattern.id == c.id) && (pattern.type == null || pattern.type == c.type)).ToArray();
+            }
+        }
+
+        private static bool Matches(string pattern, string value)
+        {
+            return string.IsNullOrEmpty(pattern) || Names.Equals(pattern, value);
+        }
+
+        public void UpdateContact(string caller, Contact c)
+        {
+            lock (sync)
+            {
+                UserRecord u = GetUser(caller);
+                if (c == null)
+                {
+                    throw new ServiceException("no contact given");
+                }
+                if (c.username != null && !Names.Equals(c.username, caller))
+                {
+                    throw new ServiceException("authenticated as " + caller + ", not as " + c.username);
+                }
+                u.Fname = c.fname ?? u.Fname;
+                u.Lname = c.lname ?? u.Lname;
+                u.Email = c.email ?? u.Email;
+                u.Alias = c.alias ?? u.Alias;
+                foreach (NetworkRecord n in data.Networks.Where(n => FindMember(n, u.Username) != null))
+                {
+                    NotifyMembers(n, NotificationType.UpdateMemberContact, u.Username, u.Username);
+                }
+                Save();
+            }
+        }
+
+        public void ChangePassword(string username, string password)
+        {
+            lock (sync)
+            {
+                if (string.IsNullOrEmpty(password))
+                {
+                    throw new ServiceException("the password is empty");
+                }
+                GetUser(username).PasswordSha1 = StoredPassword(password);
+                Save();
+            }
+        }
+
+        // Removes the user: from every network (the ones it owns are deleted) and its queue.
+        public void DeleteUser(string username)
+        {
+            lock (sync)
+            {
+                UserRecord u = GetUser(username);
+                foreach (NetworkRecord n in data.Networks.ToList())
+                {
+                    if (Names.Equals(n.Owner, u.Username))
+                    {
+                        data.Networks.Remove(n);
+                        NotifyMembers(n, NotificationType.DeleteNetwork, null, u.Username);
+                    }
+                    else if (FindMember(n, u.Username) is MemberRecord m)
+                    {
+                        n.Members.Remove(m);
+                        NotifyMembers(n, NotificationType.DeleteNetworkMember, u.Username);
+                    }
+                }
+                data.Users.Remove(u);
+                data.Notifications.RemoveAll(x => Names.Equals(x.Recipient, u.Username));
+                Save();
+            }
+        }
+
+        // ---- networks ----
+
+        public Network[] GetNetworks(string username)
+        {
+            lock (sync)
+            {
+                UserRecord u = GetUser(username);
+                return data.Networks
+                    .Where(n => Names.Equals(n.Owner, u.Username) || FindMember(n, u.Username)?.Status == 1)
+                    .Select(ToNetwork).ToArray();
+            }
+        }
+
+        public Network GetNetwork(long id)
+        {
+            lock (sync)
+            {
+                return ToNetwork(GetNetworkRecord(id));
+            }
+        }
+
+        public Network AddNetwork(string owner, string name, string[] members, int type, string access)
+        {
+            lock (sync)
+            {
+                UserRecord u = GetUser(owner);
+                if (string.IsNullOrEmpty(name))
+                {
+                    throw new ServiceException("the network name is empty");
+                }
+                foreach (string m in members ?? new string[0])
+                {
+                    GetUser(m);
+                }
+                var n = new NetworkRecord { Id = ++data.LastNetworkId, Name = name, Owner = u.Username, Type = type, Access = access };
+                n.Members.Add(new MemberRecord { Username = u.Username, Status = 1, InviteKind = 0 });
+                data.Networks.Add(n);
+                foreach (string m in (members ?? new string[0]).Distinct(Names))
+                {
+                    if (FindMember(n, m) == null)
+                    {
+                        Invite(n, GetUser(m), 0);
+                    }
+                }
+                Save();
+                return ToNetwork(n);
+            }
+        }
+
+        private MemberRecord Invite(NetworkRecord n, UserRecord u, int kind)
+        {
+            if (FindMember(n, u.Username) != null)
+            {
+                throw new ServiceException(u.Username + " is already a member of network " + n.Id);
+            }
+            var m = new MemberRecord { Username = u.Username, Status = 0, InviteKind = kind };
+            n.Members.Add(m);
+            Notify(u.Username, NotificationType.InviteNetwork, n.Id, null);
+            NotifyMembers(n, NotificationType.AddNetworkMember, u.Username, u.Username);
+            return m;
+        }
+
+        public Member InviteNetworkMember(long netId, string username)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                MemberRecord m = Invite(n, GetUser(username), 0);
+                Save();
+                return ToMember(m);
+            }
+        }
+
+        public Member InviteNetworkMemberByEmail(long netId, string email)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                UserRecord u = string.IsNullOrEmpty(email) ? null : data.Users.FirstOrDefault(x => Names.Equals(x.Email, email));
+                if (u == null)
+                {
+                    throw new ServiceException("no user has the e-mail address " + email);
+                }
+                MemberRecord m = Invite(n, u, 1);
+                Save();
+                return ToMember(m);
+            }
+        }
+
+        public Member InviteNetworkMemberByUser(long netId, RallaLix.VellaVel.User user, Contact contact)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                string username = user?.username ?? contact?.username;
+                UserRecord u = FindUser(username);
+                if (u == null)
+                {
+                    u = CreateUser(username, user?.password, contact?.fname, contact?.lname, contact?.email, contact?.alias);
+                }
+                MemberRecord m = Invite(n, u, 0);
+                Save();
+                return ToMember(m);
+            }
+        }
+
+        public void AcceptNetworkInvite(long netId, string username)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                MemberRecord m = GetMember(n, username);
+                if (m.Status == 1)
+                {
+                    return;
+                }
+                m.Status = 1;
+                NotifyMembers(n, NotificationType.SignupNetworkMember, m.Username, m.Username);
+                Save();
+            }
+        }
+
+        public void DeclineNetworkInvite(long netId, string username)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                MemberRecord m = GetMember(n, username);
+                if (m.Status != 0)
+                {
+                    throw new ServiceException(m.Username + " has already joined network " + n.Id);
+                }
+                n.Members.Remove(m);
+                NotifyMembers(n, NotificationType.DeclineNetworkInvite, m.Username);
+                Save();
+            }
+        }
+
+        public void LeaveNetwork(long netId, string username)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                MemberRecord m = GetMember(n, username);
+                if (Names.Equals(n.Owner, m.Username))
+                {
+                    throw new ServiceException("the owner cannot leave network " + n.Id + "; delete it instead");
+                }
+                n.Members.Remove(m);
+                NotifyMembers(n, NotificationType.DeleteNetworkMember, m.Username);
+                Save();
+            }
+        }
+
+        public void DeleteNetworkMember(long netId, string username)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                MemberRecord m = GetMember(n, username);
+                if (Names.Equals(n.Owner, m.Username))
+                {
+                    throw new ServiceException("the owner cannot be removed from network " + n.Id);
+                }
+                NotifyMembers(n, NotificationType.DeleteNetworkMember, m.Username);
+                n.Members.Remove(m);
+                Save();
+            }
+        }
+
+        public void DeleteNetwork(long netId, string caller)
+        {
+            lock (sync)
+            {
+                NetworkRecord n = GetNetworkRecord(netId);
+                if (!Names.Equals(n.Owner, caller))
+                {
+                    throw new ServiceException("only the owner " + n.Owner + " can delete network " + n.Id);
+                }
+                data.Networks.Remove(n);
+                NotifyMembers(n, NotificationType.DeleteNetwork, null, caller);
+                Save();
+            }
+        }
+
+        // ---- notifications ----
+
+        // The user's pending notifications, removed from its queue.
+        public List<NotificationRecord> TakeNotifications(string username)
+        {
+            lock (sync)
+            {
+                UserRecord u = GetUser(username);
+                List<NotificationRecord> taken = data.Notifications.Where(x => Names.Equals(x.Recipient, u.Username)).ToList();
+                if (taken.Count > 0)
+                {
+                    data.Notifications.RemoveAll(taken.Contains);
+                    Save();
+                }
+                return taken;
+            }
+        }
+
+        public SystemNotification[] GetSystemNotifications()
+        {
+            lock (sync)
+            {
+                return data.Notices.Select(x => new SystemNotification { id = x.Id, message = x.Message }).ToArray();
+            }
+        }
+
+        public long AddNotice(string message)
+        {
+            lock (sync)
+            {
+                var notice = new NoticeRecord { Id = ++data.LastNoticeId, Message = message };
+                data.Notices.Add(notice);
+                Save();
+                return notice.Id;
+            }
+        }
+
+        // ---- update version file, forgot account ----
+
+        // The three version strings, or null when there is no version file.
+        public string[] GetVersion()
+        {
+            lock (sync)
+            {
+                return data.NoVersionFile ? null : new[] { data.VersionAvailable, data.VersionRequired, data.VersionUpgrade };
+            }
+        }
+
+        public void SetVersion(string available, string required, string upgrade)
+        {
+            lock (sync)
+            {
+                data.NoVersionFile = available == null;
+                if (available != null)
+                {
+                    data.VersionAvailable = available;
+                    data.VersionRequired = required;
+                    data.VersionUpgrade = upgrade;
+                }
+                Save();
+            }
+        }
+
+        // A forgotten password (by user name) or user name (by e-mail): true and a reminder kept when
+        // the user is known.
+        public bool Forgot(string kind, string username, string email)
+        {
+            lock (sync)
+            {
+                UserRecord u = username != null ? FindUser(username)
+                    : data.Users.FirstOrDefault(x => !string.IsNullOrEmpty(email) && Names.Equals(x.Email, email));
+                if (u == null)
+                {
+                    return false;
+                }
+                data.Reminders.Add(new ReminderRecord { Kind = kind, Username = u.Username, Email = u.Email, Time = DateTime.UtcNow });
+                Save();
+                return true;
+            }
+        }
+
+        public string Show()
+        {
+            lock (sync)
+            {
+                var sb = new StringBuilder();
+                sb.AppendLine("users:");
+                foreach (UserRecord u in data.Users)
+                {
+                    sb.AppendFormat("  {0} (id {1}) name='{2} {3}' email='{4}' alias='{5}'\n", u.Username, u.Id, u.Fname, u.Lname, u.Email, u.Alias);
+                }
+                sb.AppendLine("networks:");
+                foreach (NetworkRecord n in data.Networks)
+                {
+                    sb.AppendFormat("  {0} '{1}' owner={2} type={3} access='{4}'\n", n.Id, n.Name, n.Owner, n.Type, n.Access);
+                    foreach (MemberRecord m in n.Members)
+                    {
+                        sb.AppendFormat("    {0} {1} (by {2})\n", m.Username, m.Status == 1 ? "joined" : "invited", m.InviteKind == 1 ? "e-mail" : "user id");
+                    }
+                }
+                sb.AppendLine("notifications:");
+                foreach (NotificationRecord x in data.Notifications)
+                {
+                    sb.AppendFormat("  {0}: #{1} {2} network={3} member={4}\n", x.Recipient, x.Id, (NotificationType)x.Type, x.Network, x.Member);
+                }
+                sb.AppendLine("system notices:");
+                foreach (NoticeRecord x in data.Notices)
+                {
+                    sb.AppendFormat("  #{0} {1}\n", x.Id, x.Message);
+                }
+                sb.AppendLine("reminders:");
+                foreach (ReminderRecord x in data.Reminders)
+                {
+                    sb.AppendFormat("  {0:u} {1} for {2} <{3}>\n", x.Time, x.Kind, x.Username, x.Email);
+                }
+                sb.AppendFormat("version: {0}\n", data.NoVersionFile ? "none" : data.VersionAvailable + " " + data.VersionRequired + " " + data.VersionUpgrade);
+                return sb.ToString();
+            }
+        }
+    }
+}
