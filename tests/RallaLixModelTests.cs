@@ -213,7 +213,11 @@ public class RallaLixModelTests
         public IDialogResultExt Show(IWin32Window owner, TypeIcon icon, params object[] data)
         {
             Shown += delegate { DialogResult = (DialogResult)data[0]; };
-            return new DialogResultExt<object>(ShowDialog(owner), null);
+            DialogResult result = ShowDialog(owner);
+            // Mono leaves the dialog's WinForms context on the thread, here a pool thread for the
+            // asynchronous show; async I/O continuing there later would wait on a loop that is gone.
+            SynchronizationContext.SetSynchronizationContext(null);
+            return new DialogResultExt<object>(result, null);
         }
     }
 

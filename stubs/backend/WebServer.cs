@@ -264,6 +264,7 @@ namespace Backend
             res.StatusCode = status;
             res.ContentType = contentType;
             res.ContentLength64 = body.Length;
+            res.KeepAlive = false;
             res.OutputStream.Write(body, 0, body.Length);
             res.Close();
         }
