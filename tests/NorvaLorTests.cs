@@ -1,6 +1,6 @@
 using System;
-using System.Drawing;
 using System.IO;
+using System.Linq;
 using NorvaLor;
 using Xunit;
 
@@ -49,11 +49,13 @@ public class NorvaLorTests
         Assert.Equal("ipc://127.0.0.1:6888/RallaLix.LeafService", reg.RemObjectURL);
     }
 
+    // MainForm's tray menu tells its items apart by these texts.
     [Fact]
-    public void ResourcesLoad()
+    public void TrayMenuTextsAreDistinct()
     {
-        Assert.Equal("1 of 2 devices online", string.Format(Resources.DEVICES_ONLINE_OF, 1, 2));
-        Assert.Equal(new Size(214, 41), Resources.Logo_Tip.Size);
-        Assert.Equal(16, Resources.logged.Width);
+        string[] texts = { Resources.MMENU_NAME_CONNECT, Resources.MMENU_SHOW_DEVICES, Resources.NOTIFY_WINDOW_CTX_MENU_OPEN_FLDR,
+            Resources.NOTIFY_WINDOW_CTX_MENU_OPEN_RD, Resources.NOTIFY_WINDOW_CTX_MENU_CALL_ADMIN_PAGE, Resources.NOTIFY_WINDOW_CTX_MENU_LEAVE_NT };
+        Assert.DoesNotContain(texts, string.IsNullOrEmpty);
+        Assert.Equal(texts.Length, texts.Distinct().Count());
     }
 }

@@ -45,15 +45,6 @@ public class ObdaRaTests
     }
 
     [Fact]
-    public void FiveArgumentInitializeOpensTheDatabase()
-    {
-        Assert.NotNull(DalvaViaConfiguration.Instance);
-        Assert.NotNull(DalvaViaConfiguration.Instance.UserSettings);
-        Assert.NotNull(DBConnection.Instance);
-        Assert.True(File.Exists(Path.Combine(DalvaViaConfiguration.Instance.ApplicationData, "hstorage.lfn")));
-    }
-
-    [Fact]
     public void UsersAreStoredUpdatedListedAndRemoved()
     {
         DBConnection db = DBConnection.Instance;

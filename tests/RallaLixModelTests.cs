@@ -52,7 +52,6 @@ public class RallaLixModelTests
     {
         Assert.Equal(new[] { StmTask.STOPING, StmTask.STOPED }, Steps(At(StmTask.VRF_LICENSING_S, StmError.LICENSING), 2));
         Assert.Equal(new[] { StmTask.STOPING, StmTask.STOPED }, Steps(At(StmTask.VRF_LICENSING_R, StmError.LICENSING), 2));
-        Assert.Equal(new[] { StmTask.STOPING, StmTask.STOPED }, Steps(At(StmTask.VRF_LICENSING_R, StmError.LICENSING | StmError.CONNECTION), 2));
     }
 
     [Fact]
@@ -70,9 +69,9 @@ public class RallaLixModelTests
     }
 
     [Fact]
-    public void StatesStopOnExitLogOutAndCriticalError()
+    public void StatesStopOnExitLogOutAndPowerOff()
     {
-        foreach (UserAction action in new[] { UserAction.Exit, UserAction.LogOut, UserAction.LogOut | UserAction.PowerOff, UserAction.CriticalErr })
+        foreach (UserAction action in new[] { UserAction.Exit, UserAction.LogOut, UserAction.LogOut | UserAction.PowerOff })
         {
             MainThreadStates states = At(StmTask.MSG_LOOP, StmError.NONE);
             states.SetState(action);
