@@ -761,11 +761,16 @@ namespace RallaLix.UI
                 args.hash["USE_MGR"] = true;
                 PostMessage(args);
 
-                args = new ChangeConnectionEventArgs(Msg.WM_USER_P2PCONNECTED);
-                args.hash["NetID"] = new List<string>(new string[] { netId });
-                args.hash["UserID"] = userId;
-                args.hash["IncomConn"] = isIncoming;
-                PostMessage(args);
+                // The opener connects the shares; the accepting side opens the network when the
+                // member's share connection arrives (OnShareEvent), so the two never cross.
+                if (!isIncoming)
+                {
+                    args = new ChangeConnectionEventArgs(Msg.WM_USER_P2PCONNECTED);
+                    args.hash["NetID"] = new List<string>(new string[] { netId });
+                    args.hash["UserID"] = userId;
+                    args.hash["IncomConn"] = false;
+                    PostMessage(args);
+                }
             }
             else
             {
@@ -906,11 +911,21 @@ namespace RallaLix.UI
                     args.hash["Message"] = data["message"];
                     break;
                 case "ConnectDisconnect":
-                    if ((bool)data["IsOpen"])
-                        break;
-                    args = new ChangeConnectionEventArgs(8);
-                    args.hash["UserID"] = data["userId"];
-                    args.hash["NetID"] = data["netId"];
+                    // A member's share connection opens the network here once; opening it
+                    // connects the shares back, which the member then finds already open.
+                    if ((bool)data["IsOpen"] && (bool)data["IsIncomConn"] && !IsOpen((string)data["userId"], (string)data["netId"]))
+                    {
+                        args = new ChangeConnectionEventArgs(Msg.WM_USER_P2PCONNECTED);
+                        args.hash["NetID"] = new List<string>(new string[] { (string)data["netId"] });
+                        args.hash["UserID"] = data["userId"];
+                        args.hash["IncomConn"] = true;
+                    }
+                    else if (!(bool)data["IsOpen"])
+                    {
+                        args = new ChangeConnectionEventArgs(8);
+                        args.hash["UserID"] = data["userId"];
+                        args.hash["NetID"] = data["netId"];
+                    }
                     break;
                 case "ConnectionError":
                     foreach (string netId in (List<string>)data["networkId"])
@@ -952,6 +967,13 @@ namespace RallaLix.UI
         #endregion
 
         #region Helpers
+
+        private static bool IsOpen(string userId, string netId)
+        {
+            INetworkBase net = Data.Networks.GetObjectById(netId);
+            IContactBase contact = net == null ? null : net.Contacts.GetObjectById(userId);
+            return contact != null && contact.VirtualConn.ConnState == P2PCONN_STATE.P2PCONN_STATE_OPEN;
+        }
 
         private static P2PClientManager P2PClient
         {
