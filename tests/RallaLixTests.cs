@@ -32,7 +32,8 @@ public class RallaLixApp : IDisposable
 {
     public static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
     public static MainForm Form;
-    Process backend;
+    static Process backend;
+    static string data;
 
     public RallaLixApp()
     {
@@ -40,7 +41,8 @@ public class RallaLixApp : IDisposable
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "norvalor-registry"));
         string work = Path.Combine(Path.GetTempPath(), "rallalix-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(work);
-        backend = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" serve --data \"{1}\"", Path.Combine(Bin, "backend.exe"), Path.Combine(work, "data.xml"))) { UseShellExecute = false });
+        data = Path.Combine(work, "data.xml");
+        StartBackend();
         RallaLixTests.Admin("adduser alice secretA1 Alice Smith alice@example.org");
         RallaLixTests.Admin("adduser bob secretB1 Bob Jones bob@example.org");
         RallaLixTests.Admin("addnetwork alice Home");
@@ -95,6 +97,17 @@ public class RallaLixApp : IDisposable
         if (error != null)
             throw new Exception("start failed", error);
 
+    }
+
+    public static void StartBackend()
+    {
+        backend = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" serve --data \"{1}\"", Path.Combine(Bin, "backend.exe"), data)) { UseShellExecute = false });
+    }
+
+    public static void StopBackend()
+    {
+        backend.Kill();
+        backend.WaitForExit();
     }
 
     public void Dispose()
@@ -290,5 +303,114 @@ public class RallaLixTests : IClassFixture<RallaLixApp>
         // The right password afterwards logs in as usual.
         Assert.True(LogIn("bob", "secretB1"));
         LogOut();
+    }
+
+    // Another user's engine, as the broker sees it: one line-protocol connection.
+    class BrokerPeer : IDisposable
+    {
+        System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient("127.0.0.1", 8472);
+        StreamReader reader;
+        StreamWriter writer;
+
+        public BrokerPeer(string user, string password)
+        {
+            reader = new StreamReader(client.GetStream());
+            writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
+            Send("LOGIN", user, password);
+            Assert.StartsWith("LOGIN\tOK", reader.ReadLine());
+        }
+
+        public void Send(params string[] fields) { writer.WriteLine(string.Join("\t", fields)); }
+        public string[] Read() { return reader.ReadLine().Split('\t'); }
+
+        // The answer to this peer's open id; the other side's own opens are accepted meanwhile.
+        public string[] Opened(string id)
+        {
+            for (string[] line = Read(); ; line = Read())
+            {
+                if (line[0] == "NEW")
+                    Send("ACCEPT", line[1], line[2]);
+                else if (line[0] == "OPENED" && line[1] == id)
+                    return line;
+            }
+        }
+        public void Dispose() { client.Close(); }
+    }
+
+    [Fact]
+    public void AConnectionToAMemberReachesConnectedWithItsAddressAndAddsItsRoutes()
+    {
+        Assert.True(LogIn("bob", "secretB1"));
+        try
+        {
+            using (var alice = new BrokerPeer("alice", "secretA1"))
+            {
+                // Bob's program opens the connection MainPanel marks for the member.
+                OnUi(() => { form.Data.Networks.GetObjectById("1").Contacts.GetObjectById("alice").VirtualConn.ConnTask = P2PCONN_TASK.P2PCONN_TASK_OPEN; return 0; });
+                LeafClientApp.Locker.P2PLocker.IsLocked = true;
+                string[] open = alice.Read();
+                Assert.Equal("NEW", open[0]);
+                Assert.Equal("bob", open[2]);
+                alice.Send("ACCEPT", open[1], "bob");
+                WaitFor(() => OnUi(() => form.Data.Networks.GetObjectById("1").Contacts.GetObjectById("alice").IsConnected));
+
+                Assert.Equal("127.0.0.1", LeafClientApp.P2PManager.P2PClient.GetIp("alice"));
+                Assert.Equal("127.0.0.1", ReallyP2PConnMap.GetIpByUserId("alice"));
+                Assert.Equal(0, LeafClientApp.P2PManager.P2PClient.DelRouteRule(p2pclient.P2PClientManager.ROUTER_PEER_IP, 0, null, 6887,
+                    p2pclient.P2PClientManager.PROTOCOL_TCP, p2pclient.P2PClientManager.ROUTER_INDIRECTION, "alice"));
+            }
+        }
+        finally
+        {
+            LogOut();
+        }
+    }
+
+    [Fact]
+    public void AnIncomingConnectionIsAcceptedFromAMemberAndRejectedFromAStranger()
+    {
+        Admin("adduser carol secretC1");
+        Assert.True(LogIn("bob", "secretB1"));
+        try
+        {
+            using (var alice = new BrokerPeer("alice", "secretA1"))
+            using (var carol = new BrokerPeer("carol", "secretC1"))
+            {
+                // Bob's networks are connected at login, so his program answers.
+                WaitFor(() => OnUi(() => form.Data.Networks.GetObjectById("1").P2PConnected));
+                alice.Send("OPEN", "7", "bob", "", "0", "");
+                Assert.Equal(new[] { "OPENED", "7", "OK", "127.0.0.1" }, alice.Opened("7"));
+
+                carol.Send("OPEN", "8", "bob", "", "0", "");
+                string[] answer = carol.Opened("8");
+                Assert.Equal(new[] { "OPENED", "8", "ERR" }, answer.Take(3).ToArray());
+            }
+        }
+        finally
+        {
+            LogOut();
+        }
+    }
+
+    [Fact]
+    public void ALostBrokerAndItsReturnReachTheTray()
+    {
+        Assert.True(LogIn("bob", "secretB1"));
+        try
+        {
+            RallaLixApp.StopBackend();
+            WaitFor(() => OnUi(() => TrayText()).Contains("(Offline)"));
+            RallaLixApp.StartBackend();
+            WaitFor(() => OnUi(() => TrayText()).Contains("(Online)"));
+        }
+        finally
+        {
+            LogOut();
+        }
+    }
+
+    static string TrayText()
+    {
+        return ((NotifyIcon)typeof(MainForm).GetField("notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text;
     }
 }
