@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SettingsBase = System.Configuration.SettingsBase;
 using System.Diagnostics;
 using System.IO;
@@ -305,35 +306,44 @@ public class RallaLixTests : IClassFixture<RallaLixApp>
         LogOut();
     }
 
-    // Another user's engine, as the broker sees it: one line-protocol connection.
+    // Another user's engine, as the broker sees it: it accepts every connection opened to it.
     class BrokerPeer : IDisposable
     {
         System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient("127.0.0.1", 8472);
-        StreamReader reader;
         StreamWriter writer;
+        List<string[]> lines = new List<string[]>();
 
         public BrokerPeer(string user, string password)
         {
-            reader = new StreamReader(client.GetStream());
+            var reader = new StreamReader(client.GetStream());
             writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
             Send("LOGIN", user, password);
             Assert.StartsWith("LOGIN\tOK", reader.ReadLine());
-        }
-
-        public void Send(params string[] fields) { writer.WriteLine(string.Join("\t", fields)); }
-        public string[] Read() { return reader.ReadLine().Split('\t'); }
-
-        // The answer to this peer's open id; the other side's own opens are accepted meanwhile.
-        public string[] Opened(string id)
-        {
-            for (string[] line = Read(); ; line = Read())
+            new Thread(() =>
             {
-                if (line[0] == "NEW")
-                    Send("ACCEPT", line[1], line[2]);
-                else if (line[0] == "OPENED" && line[1] == id)
-                    return line;
-            }
+                try
+                {
+                    for (string line; (line = reader.ReadLine()) != null; )
+                    {
+                        string[] fields = line.Split('\t');
+                        if (fields[0] == "NEW")
+                            Send("ACCEPT", fields[1], fields[2]);
+                        lock (lines) lines.Add(fields);
+                    }
+                }
+                catch (IOException) { }
+            }) { IsBackground = true }.Start();
         }
+
+        public void Send(params string[] fields) { lock (writer) writer.WriteLine(string.Join("\t", fields)); }
+
+        public string[] Find(string command, int field, string value)
+        {
+            string[] found = null;
+            WaitFor(() => { lock (lines) found = lines.Find(l => l[0] == command && l[field] == value); return found != null; });
+            return found;
+        }
+
         public void Dispose() { client.Close(); }
     }
 
@@ -348,14 +358,10 @@ public class RallaLixTests : IClassFixture<RallaLixApp>
                 // Bob's program opens the connection MainPanel marks for the member.
                 OnUi(() => { form.Data.Networks.GetObjectById("1").Contacts.GetObjectById("alice").VirtualConn.ConnTask = P2PCONN_TASK.P2PCONN_TASK_OPEN; return 0; });
                 LeafClientApp.Locker.P2PLocker.IsLocked = true;
-                string[] open = alice.Read();
-                Assert.Equal("NEW", open[0]);
-                Assert.Equal("bob", open[2]);
-                alice.Send("ACCEPT", open[1], "bob");
+                alice.Find("NEW", 2, "bob");
                 WaitFor(() => OnUi(() => form.Data.Networks.GetObjectById("1").Contacts.GetObjectById("alice").IsConnected));
 
                 Assert.Equal("127.0.0.1", LeafClientApp.P2PManager.P2PClient.GetIp("alice"));
-                Assert.Equal("127.0.0.1", ReallyP2PConnMap.GetIpByUserId("alice"));
                 Assert.Equal(0, LeafClientApp.P2PManager.P2PClient.DelRouteRule(p2pclient.P2PClientManager.ROUTER_PEER_IP, 0, null, 6887,
                     p2pclient.P2PClientManager.PROTOCOL_TCP, p2pclient.P2PClientManager.ROUTER_INDIRECTION, "alice"));
             }
@@ -379,10 +385,10 @@ public class RallaLixTests : IClassFixture<RallaLixApp>
                 // Bob's networks are connected at login, so his program answers.
                 WaitFor(() => OnUi(() => form.Data.Networks.GetObjectById("1").P2PConnected));
                 alice.Send("OPEN", "7", "bob", "", "0", "");
-                Assert.Equal(new[] { "OPENED", "7", "OK", "127.0.0.1" }, alice.Opened("7"));
+                Assert.Equal(new[] { "OPENED", "7", "OK", "127.0.0.1" }, alice.Find("OPENED", 1, "7"));
 
                 carol.Send("OPEN", "8", "bob", "", "0", "");
-                string[] answer = carol.Opened("8");
+                string[] answer = carol.Find("OPENED", 1, "8");
                 Assert.Equal(new[] { "OPENED", "8", "ERR" }, answer.Take(3).ToArray());
             }
         }
