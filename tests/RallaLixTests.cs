@@ -22,7 +22,7 @@ using IAgentOptions = RallaLix.UI.Utils.IAgentOptions;
 using Options = RallaLix.UI.Utils.Options;
 
 [CollectionDefinition("RallaLix", DisableParallelization = true)]
-public class RallaLixCollection { }
+public class RallaLixCollection : ICollectionFixture<RallaLixApp> { }
 
 /// <summary>
 /// The tray program in this process, joined as LeafClientApp.Main joins it up to
@@ -125,7 +125,7 @@ public class RallaLixApp : IDisposable
 }
 
 [Collection("RallaLix")]
-public class RallaLixTests : IClassFixture<RallaLixApp>
+public class RallaLixTests
 {
     static MainForm form { get { return RallaLixApp.Form; } }
 
