@@ -97,6 +97,7 @@ public class RallaLixApp : IDisposable
         Assert.True(ready.WaitOne(30000));
         if (error != null)
             throw new Exception("start failed", error);
+        new RallaLix.LeafService.Server().Start();
 
     }
 
@@ -184,8 +185,6 @@ public class RallaLixTests
         args.hash["password"] = password;
         form.Update(args);
         LeafClientApp.Locker.LoginLocker.Check();
-        // The login handler sets the state just after it frees the locker.
-        form.Invoke((Action)(() => { }));
         return form.LogInState == LogInState.LOGGED_IN;
     }
 
@@ -193,7 +192,6 @@ public class RallaLixTests
     {
         form.Update(new UIEventArgs((uint)UIEvent.LOGOUT));
         LeafClientApp.Locker.LogOutLocker.Check();
-        form.Invoke((Action)(() => { }));
     }
 
     [Fact]
@@ -205,32 +203,23 @@ public class RallaLixTests
         Assert.True(OnUi(() => FindMenu("miCon_Properties").Enabled && !FindMenu("miCon_ViewFolders").Enabled));
 
         string shown = null;
-        var server = new RallaLix.LeafService.Server();
-        server.Start();
-        try
+        var second = new Thread(() =>
         {
-            var second = new Thread(() =>
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
             {
-                var timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (s, e) =>
-                {
-                    var box = Application.OpenForms.OfType<MessageForm>().FirstOrDefault(f => f.Visible);
-                    if (box == null) return;
-                    timer.Stop();
-                    shown = box.Controls.Find("lblMessage", true)[0].Text;
-                    ((Button)box.Controls.Find("btnCancel", true)[0]).PerformClick();
-                };
-                timer.Start();
-                RallaLix.LeafService.Client.ActivateCurrentApp();
-            });
-            second.SetApartmentState(ApartmentState.STA);
-            second.Start();
-            Assert.True(second.Join(30000));
-        }
-        finally
-        {
-            server.Dispose();
-        }
+                var box = Application.OpenForms.OfType<MessageForm>().FirstOrDefault(f => f.Visible);
+                if (box == null) return;
+                timer.Stop();
+                shown = box.Controls.Find("lblMessage", true)[0].Text;
+                ((Button)box.Controls.Find("btnCancel", true)[0]).PerformClick();
+            };
+            timer.Start();
+            RallaLix.LeafService.Client.ActivateCurrentApp();
+        });
+        second.SetApartmentState(ApartmentState.STA);
+        second.Start();
+        Assert.True(second.Join(30000));
         Assert.Equal(string.Format(NorvaLor.Resources.CLIENT_ALREADY_RUNNING, NorvaLor.Resources.APP_NAME), shown);
     }
 
@@ -418,5 +407,31 @@ public class RallaLixTests
     static string TrayText()
     {
         return ((NotifyIcon)typeof(MainForm).GetField("notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Text;
+    }
+
+    // What other programs do through PelnoRex's RallaLixService: find the running client, log in,
+    // list the peers and connect to one.
+    [Fact]
+    public void LeafServiceAnswersLogInPeersAndConnectOverIpc()
+    {
+        using (var service = new PelnoRex.RallaLixService())
+        using (var alice = new BrokerPeer("alice", "secretA1"))
+        {
+            PelnoRex.ILeafBaseService leaf = service.InitializeLeafInstance();
+            Assert.True(leaf.LogIn("bob", "secretB1"));
+            try
+            {
+                Assert.Equal(LogInState.LOGGED_IN, leaf.IsLoggedIn());
+                Assert.Equal("bob", leaf.GetLoggedInUser());
+                Assert.True(leaf.Connect("\\\\127.0.0.1\\Docs"));
+                Assert.Equal(ConnState.CONNECTED, leaf.IsConnected("alice"));
+                Assert.Contains("Alice Smith&127.0.0.1", (string)leaf.RunCommand("leaf://command?getpeers"));
+            }
+            finally
+            {
+                leaf.LogOut();
+            }
+            Assert.Equal(LogInState.LOGGED_OUT, leaf.IsLoggedIn());
+        }
     }
 }

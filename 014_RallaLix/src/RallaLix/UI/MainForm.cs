@@ -466,10 +466,12 @@ namespace RallaLix.UI {
 
         public void StartReadyDrop(string userId, string devIP, string share, string local, string cmd) {
             var user = pnlMain.GetUser(userId);
+            string netId;
+            pnlMain.LookUpMember(userId, -1, out netId);
             
             var args = new List<string>();
             args.Add(devIP);
-            args.Add(share);
+            args.Add(netId);
             args.Add(userId);
             args.Add(share);
 
@@ -937,6 +939,7 @@ namespace RallaLix.UI {
 		/// </summary>
 		private void OnAppInitSuccessful() {
             this.ToggleDisplay(DISPLAY_MODE.Logged);
+            this.loginManager.SetStatus(LogInState.LogIn);
 
 			LeafClientApp.Locker.LoginLocker.OnTick -= P2PLocker_OnTick;
             LeafClientApp.Locker.LoginLocker.IsLocked = false;
@@ -944,8 +947,6 @@ namespace RallaLix.UI {
             if (OnLoggedIn != null) {
                 this.OnLoggedIn(this, new EventArgs());
             }
-
-            this.loginManager.SetStatus(LogInState.LogIn);
         }
 
         private void OnLoginError() {
@@ -983,6 +984,7 @@ namespace RallaLix.UI {
         private void OnLogoutSuccessful() {
             this.stiContainer.ResetPair();
 			this.ToggleDisplay(DISPLAY_MODE.Unlogged);
+            this.loginManager.SetStatus(LogInState.Unlogged);
             LeafClientApp.Locker.LoginLocker.OnTick -= P2PLocker_OnTick;
             LeafClientApp.Locker.LoginLocker.IsLocked = false;
 
@@ -996,8 +998,6 @@ namespace RallaLix.UI {
             if (OnLoggedOut != null) {
 				this.OnLoggedOut(this, new EventArgs());
             }
-        
-            this.loginManager.SetStatus(LogInState.Unlogged);
         }
 
 		private void OnNetConnError() {

@@ -312,6 +312,10 @@ namespace RallaLix.UI
                 manager.P2PAdapterListener = new P2PAdapterListener(new P2PAdapterListener.Opened(OnAdapterOpened),
                     new P2PAdapterListener.NetworkDataChanged(OnNetworkDataChanged), new P2PAdapterListener.Closed(OnAdapterClosed));
 
+                // The options as they were last saved reach the engine before it logs in.
+                ((IAgentOptions)Options.Instance).SetApplicationOptions();
+                ((IAgentOptions)Options.Instance).SetProxyOptions();
+
                 UserSettings user = DalvaViaConfiguration.Instance.UserSettings;
                 if (P2PClient.Start(user.Name, user.Password, manager.P2PListener, manager.P2PAdapterListener) < 0)
                 {

@@ -203,6 +203,7 @@ namespace RallaLix.UI
 			this.tcOptions.Controls.Add(this.tbpAppSett);
 			this.tcOptions.Controls.Add(this.tbpConnSett);
 			this.tcOptions.Controls.Add(this.tbpAdvanced);
+			this.tcOptions.Controls.Add(this.tbpFireWall);
 			this.tcOptions.ItemSize = new System.Drawing.Size(58, 20);
 			this.tcOptions.Location = new System.Drawing.Point(-5, 36);
 			this.tcOptions.Multiline = true;
@@ -1131,6 +1132,9 @@ namespace RallaLix.UI
 			chbManually.Checked = RallaLix.UI.Utils.Options.Instance.ProxyOptions.ManuallyDetectProxy;
 
 			chbEnableFireWall.Checked = RallaLix.UI.Utils.Options.Instance.P2POptions.EnableFireWall;
+			cbMake.SelectedValue = RallaLix.UI.Utils.Options.Instance.P2POptions.Make;
+			txtModel.Text = RallaLix.UI.Utils.Options.Instance.P2POptions.Model;
+			cbNumFW.SelectedValue = RallaLix.UI.Utils.Options.Instance.P2POptions.FireWallNum;
 			// The checkboxes here are filled from the Options singleton. SaveSettings writes the
 			// same fields back in the same groups.
 			chbEnableNotify.Checked = RallaLix.UI.Utils.Options.Instance.AppOptions.EnableNotification;
@@ -1164,6 +1168,9 @@ namespace RallaLix.UI
 				RallaLix.UI.Utils.Options.Instance.ProxyOptions.ManuallyDetectProxy = chbManually.Checked;
 				RallaLix.UI.Utils.Options.Instance.P2POptions.Encryption = chbEnableEncr.Checked;
 				RallaLix.UI.Utils.Options.Instance.P2POptions.EnableFireWall = chbEnableFireWall.Checked;
+				RallaLix.UI.Utils.Options.Instance.P2POptions.Make = cbMake.SelectedValue.ToString();
+				RallaLix.UI.Utils.Options.Instance.P2POptions.Model = txtModel.Text;
+				RallaLix.UI.Utils.Options.Instance.P2POptions.FireWallNum = cbNumFW.SelectedValue.ToString();
 				RallaLix.UI.Utils.Options.Instance.AppOptions.EnableNotification = chbEnableNotify.Checked;
 				RallaLix.UI.Utils.Options.Instance.P2POptions.EnableRescanDevLst = chbRescanDevLst.Checked;
 				RallaLix.UI.Utils.Options.Instance.P2POptions.EnableReuseConn = chbReuseConn.Checked;
