@@ -434,4 +434,49 @@ public class RallaLixTests
             Assert.Equal(LogInState.LOGGED_OUT, leaf.IsLoggedIn());
         }
     }
+
+    // Properties while logged out: the firewall and advanced tabs saved, then given to the engine
+    // when the next login starts it (the engine stand-in logs every parameter at level 0).
+    [Fact]
+    public void OptionsSavedInPropertiesReachTheEngineAtLogin()
+    {
+        NorvaLor.Properties.Settings.Default["LOG_LEVEL"] = 0u;
+        string log = Path.Combine(Configuration.Instance.ApplicationData, "ObdaRaTests.log");
+        form.Invoke((Action)(() =>
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var options = Application.OpenForms.OfType<OptionsForm>().FirstOrDefault(f => f.Visible);
+                if (options == null) return;
+                timer.Stop();
+                ((ComboBox)options.Controls.Find("cbMake", true)[0]).SelectedValue = "Actiontec";
+                options.Controls.Find("txtModel", true)[0].Text = "X1";
+                ((ComboBox)options.Controls.Find("cbNumFW", true)[0]).SelectedValue = "3";
+                ((CheckBox)options.Controls.Find("chbEnableEncr", true)[0]).Checked = true;
+                ((CheckBox)options.Controls.Find("chbEnableLog", true)[0]).Checked = true;
+                ((Button)options.Controls.Find("btnNext", true)[0]).PerformClick();
+            };
+            timer.Start();
+            FindMenu("miCon_Properties").PerformClick();
+        }));
+        try
+        {
+            Assert.True(LogIn("bob", "secretB1"));
+            string logged = File.ReadAllText(log);
+            Assert.Contains("p2pparam firewall_name = ACTIONTEC", logged);
+            Assert.Contains("p2pparam firewall_model = X1", logged);
+            Assert.Contains("p2pparam num_firewalls = 3", logged);
+            Assert.Contains("p2pparam encryption = 1", logged);
+        }
+        finally
+        {
+            LogOut();
+            var p2p = (ObdaRa.Utils.Options.IAgentP2PData)Options.Instance.P2POptions;
+            p2p.Make = "Netgear";
+            p2p.Encryption = false;
+            Options.Instance.AppOptions.EnableLogFile = false;
+            Options.Instance.SaveOptions();
+        }
+    }
 }
