@@ -25,7 +25,7 @@ public class LeafControlsTests
     }
 
     // Once a T is on screen, look at it and press its button, as the user would.
-    static void PressWhenShown<T>(string button, Action<T> look = null) where T : Form
+    internal static void PressWhenShown<T>(string button, Action<T> look = null) where T : Form
     {
         var timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (s, e) =>

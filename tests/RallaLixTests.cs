@@ -205,16 +205,7 @@ public class RallaLixTests
         string shown = null;
         var second = new Thread(() =>
         {
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var box = Application.OpenForms.OfType<MessageForm>().FirstOrDefault(f => f.Visible);
-                if (box == null) return;
-                timer.Stop();
-                shown = box.Controls.Find("lblMessage", true)[0].Text;
-                ((Button)box.Controls.Find("btnCancel", true)[0]).PerformClick();
-            };
-            timer.Start();
+            LeafControlsTests.PressWhenShown<MessageForm>("btnCancel", box => shown = box.Controls.Find("lblMessage", true)[0].Text);
             RallaLix.LeafService.Client.ActivateCurrentApp();
         });
         second.SetApartmentState(ApartmentState.STA);
@@ -262,15 +253,7 @@ public class RallaLixTests
             WaitFor(() => Network(net.ToString()) != null);
             form.Invoke((Action)(() =>
             {
-                var timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (s, e) =>
-                {
-                    var question = Application.OpenForms.OfType<QuestionForm>().FirstOrDefault(f => f.Visible);
-                    if (question == null) return;
-                    timer.Stop();
-                    ((Button)question.Controls.Find("btnYes", true)[0]).PerformClick();
-                };
-                timer.Start();
+                LeafControlsTests.PressWhenShown<QuestionForm>("btnYes");
                 FindMenu("miCon_LeaveDevice").DropDownItems[net.ToString()].PerformClick();
             }));
             WaitFor(() => !AliceNetwork(net).members.Any(m => m.contact.username == "bob"));
@@ -444,20 +427,14 @@ public class RallaLixTests
         string log = Path.Combine(Configuration.Instance.ApplicationData, "ObdaRaTests.log");
         form.Invoke((Action)(() =>
         {
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
+            LeafControlsTests.PressWhenShown<OptionsForm>("btnNext", options =>
             {
-                var options = Application.OpenForms.OfType<OptionsForm>().FirstOrDefault(f => f.Visible);
-                if (options == null) return;
-                timer.Stop();
                 ((ComboBox)options.Controls.Find("cbMake", true)[0]).SelectedValue = "Actiontec";
                 options.Controls.Find("txtModel", true)[0].Text = "X1";
                 ((ComboBox)options.Controls.Find("cbNumFW", true)[0]).SelectedValue = "3";
                 ((CheckBox)options.Controls.Find("chbEnableEncr", true)[0]).Checked = true;
                 ((CheckBox)options.Controls.Find("chbEnableLog", true)[0]).Checked = true;
-                ((Button)options.Controls.Find("btnNext", true)[0]).PerformClick();
-            };
-            timer.Start();
+            });
             FindMenu("miCon_Properties").PerformClick();
         }));
         try
