@@ -1182,8 +1182,8 @@ namespace RallaLix.UI
 				RallaLix.UI.Utils.Options.Instance.AppOptions.AutoAuthorization = chkAutoLogin.Checked;
 				RallaLix.UI.Utils.Options.Instance.AppOptions.LastAuthorizedUser = cbUserName.Text;
 				//=========================================================		
-				UpdateReadyDropShortCut(RallaLix.UI.Utils.Options.Instance.AppOptions.ReadyDropFolder);
 				RallaLix.UI.Utils.Options.Instance.AppOptions.EnableLogFile = chbEnableLog.Checked;
+				UpdateReadyDropShortCut(RallaLix.UI.Utils.Options.Instance.AppOptions.ReadyDropFolder);
 				//=========================================================	
 			}
 			catch
