@@ -114,9 +114,9 @@ public class RallaLixApp : IDisposable
 
     public void Dispose()
     {
+        backend.Kill();
         // The share server the sessions started stops as it does at exit.
         BelvaTro.ShareContainer.Stop(true);
-        backend.Kill();
     }
 
     static void Set(string field, object value)
@@ -246,11 +246,11 @@ public class RallaLixTests
     {
         long net = long.Parse(Admin("addnetwork alice Lab").Trim());
         Admin("invite " + net + " bob");
-        Admin("accept " + net + " bob");
         Assert.True(LogIn("bob", "secretB1"));
         try
         {
-            WaitFor(() => Network(net.ToString()) != null);
+            // The program takes the invitation first, so it can't bring the network back later.
+            WaitFor(() => AliceNetwork(net).members.Any(m => m.contact.username == "bob" && m.status == 1));
             form.Invoke((Action)(() =>
             {
                 LeafControlsTests.PressWhenShown<QuestionForm>("btnYes");
@@ -279,14 +279,17 @@ public class RallaLixTests
     }
 
     // Another user's engine, as the broker sees it: it accepts every connection opened to it.
+    // It is at 127.0.0.2, so bob's share connection to it and the one his own server accepts from
+    // 127.0.0.1 are two addresses, as between two machines.
     class BrokerPeer : IDisposable
     {
-        System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient("127.0.0.1", 8472);
+        System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.2"), 0));
         StreamWriter writer;
         List<string[]> lines = new List<string[]>();
 
         public BrokerPeer(string user, string password)
         {
+            client.Connect("127.0.0.1", 8472);
             var reader = new StreamReader(client.GetStream());
             writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
             Send("LOGIN", user, password);
@@ -333,7 +336,7 @@ public class RallaLixTests
                 alice.Find("NEW", 2, "bob");
                 WaitFor(() => OnUi(() => form.Data.Networks.GetObjectById("1").Contacts.GetObjectById("alice").IsConnected));
 
-                Assert.Equal("127.0.0.1", LeafClientApp.P2PManager.P2PClient.GetIp("alice"));
+                Assert.Equal("127.0.0.2", LeafClientApp.P2PManager.P2PClient.GetIp("alice"));
                 Assert.Equal(0, LeafClientApp.P2PManager.P2PClient.DelRouteRule(p2pclient.P2PClientManager.ROUTER_PEER_IP, 0, null, 6887,
                     p2pclient.P2PClientManager.PROTOCOL_TCP, p2pclient.P2PClientManager.ROUTER_INDIRECTION, "alice"));
             }
@@ -406,9 +409,9 @@ public class RallaLixTests
             {
                 Assert.Equal(LogInState.LOGGED_IN, leaf.IsLoggedIn());
                 Assert.Equal("bob", leaf.GetLoggedInUser());
-                Assert.True(leaf.Connect("\\\\127.0.0.1\\Docs"));
+                Assert.True(leaf.Connect("\\\\127.0.0.2\\Docs"));
                 Assert.Equal(ConnState.CONNECTED, leaf.IsConnected("alice"));
-                Assert.Contains("Alice Smith&127.0.0.1", (string)leaf.RunCommand("leaf://command?getpeers"));
+                Assert.Contains("Alice Smith&127.0.0.2", (string)leaf.RunCommand("leaf://command?getpeers"));
             }
             finally
             {

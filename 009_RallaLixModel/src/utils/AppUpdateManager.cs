@@ -99,17 +99,18 @@ namespace RallaLix.Model.utils
                         return UpdateState.NOTHING;
                     }
 
-                    // Below Required: UPDATE if also below Upgrade, else UPGRADE. With Required
-                    // 2.0 and Upgrade 1.5, current 1.2 gives UPDATE and 1.8 gives UPGRADE.
+                    // Below Required: FORCE_AVAILABLE if also below Upgrade, else FORCE_INSTALL.
+                    // With Required 2.0 and Upgrade 1.5, current 1.2 gives FORCE_AVAILABLE and 1.8
+                    // gives FORCE_INSTALL.
                     if (currentVer.CompareTo(requiredVer) < 0)
                     {
                         if (currentVer.CompareTo(upgradeVer) < 0)
                         {
-                            return UpdateState.UPDATE;
+                            return UpdateState.FORCE_AVAILABLE;
                         }
                         else if (currentVer.CompareTo(upgradeVer) >= 0)
                         {
-                            return UpdateState.UPGRADE;
+                            return UpdateState.FORCE_INSTALL;
                         }
                     }
 

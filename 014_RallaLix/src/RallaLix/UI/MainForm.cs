@@ -951,14 +951,13 @@ namespace RallaLix.UI {
 
         private void OnLoginError() {
             this.ToggleDisplay(DISPLAY_MODE.Unlogged);
+            this.loginManager.SetStatus(LogInState.LoginError);
             LeafClientApp.Locker.LoginLocker.OnTick -= P2PLocker_OnTick;
             LeafClientApp.Locker.LoginLocker.IsLocked = false;
 
             if (OnLoggedIn != null) {
                 this.OnLoggedIn(this, new EventArgs());
             }
-
-            this.loginManager.SetStatus(LogInState.LoginError);
 
             // Quiet start never opens dialogs.
             if ((LeafClientApp.StartAppType & StartAppType.QUIET) != StartAppType.QUIET && DialogResult.OK == loginManager.ShowOptions(null, TabFocus.General, LogInError.IncorrectData)) {
@@ -968,6 +967,7 @@ namespace RallaLix.UI {
 
 		private void OnLoginNetError() {
             this.ToggleDisplay(DISPLAY_MODE.Unlogged);
+            this.loginManager.SetStatus(LogInState.Unlogged);
             LeafClientApp.Locker.LoginLocker.OnTick -= P2PLocker_OnTick;
             LeafClientApp.Locker.LoginLocker.IsLocked = false;
 
@@ -975,7 +975,6 @@ namespace RallaLix.UI {
                 this.OnLoggedIn(this, new EventArgs());
             }
 
-            this.loginManager.SetStatus(LogInState.Unlogged);
             if ((LeafClientApp.StartAppType & StartAppType.QUIET) != StartAppType.QUIET) {
                 ShowConnError();
             }

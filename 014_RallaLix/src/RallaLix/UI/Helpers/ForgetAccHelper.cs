@@ -184,14 +184,12 @@ namespace RallaLix.UI.Helpers
             {
                 ctx.state = ForgetState.ServerError;
                 Configuration.ToConsole("When registering was error  - {0}.", e.Message);
+                Complete(ctx.state);
             }
             catch (Exception e)
             {
                 ctx.state = ForgetState.ConnectError;
                 Configuration.ToConsole("When registering was error  - {0}.", e.Message);
-            }
-            finally
-            {
                 Complete(ctx.state);
             }
         }

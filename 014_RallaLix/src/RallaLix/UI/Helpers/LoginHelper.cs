@@ -123,7 +123,7 @@ namespace RallaLix.UI.Helpers {
 		private void logInWPFControl_LinkClick( object sender, bool isCreate ) {
 			if ( isCreate ) {
 				using ( CreateAccHelper create = new CreateAccHelper() ) {
-					if ( create.ShowDialog( dialog ) != System.Windows.Forms.DialogResult.OK ) {
+					if ( create.ShowDialog( dialog ) == System.Windows.Forms.DialogResult.OK ) {
 						Initialize( create.UserId, DBConnection.Instance.GetUsers() );
 					}
 				}
