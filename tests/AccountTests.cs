@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -36,16 +35,6 @@ public class AccountTests
         return target.GetType().GetField(name, Private).GetValue(target);
     }
 
-    static void WaitFor(Func<bool> condition)
-    {
-        var watch = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(watch.ElapsedMilliseconds < 60000, "timed out");
-            Thread.Sleep(50);
-        }
-    }
-
     // Types into the dialog's inputs (name, value pairs) and presses its Next button, as the user.
     static void EnterAndNext(object dialog, params string[] inputs)
     {
@@ -65,7 +54,7 @@ public class AccountTests
         Open(helper);
         EnterAndNext(Field(helper, "dialog"), "nameTxt", user, "fNameTxt", "Dave", "lNameTxt", "Brown",
             "emailTxt", user + "@example.org", "pswdTxt", password, "rePswdTxt", password);
-        WaitFor(() => helper.RegistrationState != RegState.None);
+        RallaLixTests.WaitFor(() => helper.RegistrationState != RegState.None);
         return helper.RegistrationState;
     }
 
@@ -81,7 +70,7 @@ public class AccountTests
             service.Url = "http://127.0.0.1:8471/peernetwork/services/CalmeTroWebServiceV2";
             Assert.Equal("Dave", service.getContact(user).fname);
         }
-        WaitFor(() => "secretD1".Equals(DBConnection.Instance.GetUsers()[user]));
+        RallaLixTests.WaitFor(() => "secretD1".Equals(DBConnection.Instance.GetUsers()[user]));
     }
 
     [Fact]
@@ -125,7 +114,7 @@ public class AccountTests
         object byName = Field(dialog, "pswdRbtn");
         byName.GetType().GetProperty("IsChecked").SetValue(byName, (bool?)true);
         EnterAndNext(dialog, "nameTxt", user);
-        WaitFor(() => { lock (reports) return reports.Count > 0; });
+        RallaLixTests.WaitFor(() => { lock (reports) return reports.Count > 0; });
         // A second report would follow the reply at once.
         Thread.Sleep(500);
         lock (reports) return new List<ForgetState>(reports);

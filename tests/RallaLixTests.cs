@@ -145,7 +145,7 @@ public class RallaLixTests
         }
     }
 
-    static void WaitFor(Func<bool> condition)
+    internal static void WaitFor(Func<bool> condition)
     {
         var watch = Stopwatch.StartNew();
         while (!condition())

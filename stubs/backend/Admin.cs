@@ -12,11 +12,11 @@ namespace Backend
     {
         public const string Usage =
             "adduser USER PASSWORD [FIRST LAST EMAIL] | addnetwork OWNER NAME | invite NETID USER | accept NETID USER"
-            + " | show | version AVAILABLE REQUIRED UPGRADE | version none | notice MESSAGE";
+            + " | show | version AVAILABLE REQUIRED UPGRADE | version none";
 
         public static bool IsCommand(string name)
         {
-            return Array.IndexOf(new[] { "adduser", "addnetwork", "invite", "accept", "show", "version", "notice" }, name) >= 0;
+            return Array.IndexOf(new[] { "adduser", "addnetwork", "invite", "accept", "show", "version" }, name) >= 0;
         }
 
         // Runs a command on the server's store; returns what it prints.
@@ -30,7 +30,7 @@ namespace Backend
                     return "added user " + a[0] + "\n";
                 case "addnetwork":
                     Need(a, a.Length == 2, "addnetwork OWNER NAME");
-                    return store.AddNetwork(a[0], a[1], null, 0, null).id + "\n";
+                    return store.AddNetwork(a[0], a[1]) + "\n";
                 case "invite":
                     Need(a, a.Length == 2, "invite NETID USER");
                     store.InviteNetworkMember(NetId(a[0]), a[1]);
@@ -52,9 +52,6 @@ namespace Backend
                         store.SetVersion(a[0], a[1], a[2]);
                     }
                     return "version " + string.Join(" ", a) + "\n";
-                case "notice":
-                    Need(a, a.Length >= 1, "notice MESSAGE");
-                    return "notice " + store.AddNotice(string.Join(" ", a)) + "\n";
                 default:
                     throw new ServiceException("unknown command: " + command + "; commands: " + Usage);
             }

@@ -31,8 +31,6 @@ namespace Backend
         public long Id;
         public string Name;
         public string Owner;
-        public int Type;
-        public string Access;
         public List<MemberRecord> Members = new List<MemberRecord>();
     }
 
@@ -44,12 +42,6 @@ namespace Backend
         public int Type;
         public long Network;
         public string Member;
-    }
-
-    public class NoticeRecord
-    {
-        public long Id;
-        public string Message;
     }
 
     // A forgot-account request answered with success: the reminder the real servers would mail.
@@ -67,17 +59,15 @@ namespace Backend
         public List<UserRecord> Users = new List<UserRecord>();
         public List<NetworkRecord> Networks = new List<NetworkRecord>();
         public List<NotificationRecord> Notifications = new List<NotificationRecord>();
-        public List<NoticeRecord> Notices = new List<NoticeRecord>();
         public List<ReminderRecord> Reminders = new List<ReminderRecord>();
         // The update version file; NoVersionFile makes it answer 404.
-        public bool NoVersionFile;
-        public string VersionAvailable = "0.0.0.0";
-        public string VersionRequired = "0.0.0.0";
-        public string VersionUpgrade = "0.0.0.0";
+        public bool NoVersionFile = true;
+        public string VersionAvailable;
+        public string VersionRequired;
+        public string VersionUpgrade;
         public long LastUserId;
         public long LastNetworkId;
         public long LastNotificationId;
-        public long LastNoticeId;
 
         private static readonly XmlSerializer serializer = new XmlSerializer(typeof(Data));
 

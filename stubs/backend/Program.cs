@@ -17,7 +17,6 @@
 //       show                                       users, networks, pending notifications, ...
 //       version AVAILABLE REQUIRED UPGRADE         the update version file
 //       version none                               no update version file (404)
-//       notice MESSAGE                             adds a system notice
 //   Exit code 0 on success, 1 with a message on error.
 using System;
 using System.Collections.Generic;

@@ -23,27 +23,8 @@ namespace Backend
                 case "login":
                     store.CheckSelf(caller, (string)a[0]);
                     return null;
-                case "deleteUser":
-                    store.CheckSelf(caller, (string)a[0]);
-                    store.DeleteUser((string)a[0]);
-                    return null;
-                case "changePassword":
-                    store.CheckSelf(caller, (string)a[0]);
-                    store.ChangePassword((string)a[0], (string)a[1]);
-                    return null;
-                case "updateContact":
-                    store.UpdateContact(caller, (Contact)a[0]);
-                    return null;
                 case "getContact":
                     return store.GetContact((string)a[0]);
-                case "lookupContacts":
-                    return store.LookupContacts((Contact)a[0]);
-                case "addNetwork":
-                    return store.AddNetwork((string)a[0], (string)a[1], (string[])a[2], 0, null);
-                case "addNetworkWithType":
-                    return store.AddNetwork((string)a[0], (string)a[1], (string[])a[2], (int)a[3], null);
-                case "addNetworkWithAccess":
-                    return store.AddNetwork((string)a[0], (string)a[1], (string[])a[2], 0, (string)a[3]);
                 case "getNetworks":
                     return store.GetNetworks((string)a[0]).Cast<object>().ToArray();
                 case "getNetwork":
@@ -55,8 +36,6 @@ namespace Backend
                     return store.InviteNetworkMember((long)a[0], (string)a[1]);
                 case "inviteNetworkMemberByEmail":
                     return store.InviteNetworkMemberByEmail((long)a[0], (string)a[1]);
-                case "inviteNetworkMemberByUser":
-                    return store.InviteNetworkMemberByUser((long)a[0], (User)a[1], (Contact)a[2]);
                 case "acceptNetworkInvite":
                     store.AcceptNetworkInvite((long)a[0], (string)a[1]);
                     return null;
@@ -74,37 +53,9 @@ namespace Backend
                     {
                         id = x.Id, type = x.Type, username = x.Recipient, network = x.Network, member = x.Member
                     }).ToArray();
-                case "getNotifications":
-                    return store.TakeNotifications((string)a[0]).Select(ToTyped).ToArray();
-                case "getSystemNotifications":
-                    return store.GetSystemNotifications().Cast<object>().ToArray();
                 default:
                     throw new ServiceException("method not served: " + method);
             }
-        }
-
-        private static object ToTyped(NotificationRecord x)
-        {
-            NetworkNotification n;
-            switch ((NotificationType)x.Type)
-            {
-                case NotificationType.InviteNetwork: n = new InviteNetworkNotification(); break;
-                case NotificationType.DeleteNetwork: n = new DeleteNetworkNotification(); break;
-                case NotificationType.AddNetworkMember: n = new AddNetworkMemberNotification(); break;
-                case NotificationType.DeleteNetworkMember: n = new DeleteNetworkMemberNotification(); break;
-                case NotificationType.DeclineNetworkInvite: n = new DeclineNetworkInviteNotification(); break;
-                case NotificationType.SignupNetworkMember: n = new SignupNetworkMemberNotification(); break;
-                default: n = new UpdateMemberContactNotification(); break;
-            }
-            n.id = x.Id;
-            n.type = x.Type;
-            n.username = x.Recipient;
-            n.network = x.Network;
-            if (n is NetworkMemberNotification m)
-            {
-                m.member = x.Member;
-            }
-            return n;
         }
 
         // One call of the registration service (no authentication).

@@ -87,11 +87,6 @@ namespace Backend
             }
         }
 
-        public bool Has(string method)
-        {
-            return operations.ContainsKey(method);
-        }
-
         // Reads a request envelope: the method's name and its parameters in order.
         public object[] ReadRequest(string xml, out string method)
         {

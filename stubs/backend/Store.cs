@@ -32,17 +32,6 @@ namespace Backend
             }
         }
 
-        // A password as the client sends it to the services: the SHA-1 hex of the plain one. Anything
-        // else is taken as a plain password and hashed.
-        private static string StoredPassword(string password)
-        {
-            if (password != null && password.Length == 40 && password.All(Uri.IsHexDigit))
-            {
-                return password.ToLowerInvariant();
-            }
-            return Sha1Hex(password ?? "");
-        }
-
         private void Save()
         {
             data.Save(path);
@@ -108,7 +97,7 @@ namespace Backend
         {
             return new Network
             {
-                id = n.Id, name = n.Name, owner = n.Owner, type = n.Type, access = n.Access,
+                id = n.Id, name = n.Name, owner = n.Owner,
                 members = n.Members.Select(ToMember).ToArray()
             };
         }
@@ -145,41 +134,35 @@ namespace Backend
             }
         }
 
+        // password: the SHA-1 hex of the plain one, as the client sends it.
         public void Register(string username, string password, string fname, string lname, string email, string alias)
         {
             lock (sync)
             {
-                CreateUser(username, password, fname, lname, email, alias);
+                username = username?.Trim();
+                if (string.IsNullOrEmpty(username))
+                {
+                    throw new ServiceException("the user name is empty");
+                }
+                if (username.IndexOfAny(new[] { '\t', '\n', '\r', ':' }) >= 0)
+                {
+                    throw new ServiceException("the user name holds a character that is not allowed");
+                }
+                if (FindUser(username) != null)
+                {
+                    throw new ServiceException("the user name is taken: " + username);
+                }
+                if (string.IsNullOrEmpty(password))
+                {
+                    throw new ServiceException("the password is empty");
+                }
+                data.Users.Add(new UserRecord
+                {
+                    Id = ++data.LastUserId, Username = username, PasswordSha1 = password.ToLowerInvariant(),
+                    Fname = fname, Lname = lname, Email = email, Alias = alias
+                });
                 Save();
             }
-        }
-
-        private UserRecord CreateUser(string username, string password, string fname, string lname, string email, string alias)
-        {
-            username = username?.Trim();
-            if (string.IsNullOrEmpty(username))
-            {
-                throw new ServiceException("the user name is empty");
-            }
-            if (username.IndexOfAny(new[] { '\t', '\n', '\r', ':' }) >= 0)
-            {
-                throw new ServiceException("the user name holds a character that is not allowed");
-            }
-            if (FindUser(username) != null)
-            {
-                throw new ServiceException("the user name is taken: " + username);
-            }
-            if (string.IsNullOrEmpty(password))
-            {
-                throw new ServiceException("the password is empty");
-            }
-            var u = new UserRecord
-            {
-                Id = ++data.LastUserId, Username = username, PasswordSha1 = StoredPassword(password),
-                Fname = fname, Lname = lname, Email = email, Alias = alias
-            };
-            data.Users.Add(u);
-            return u;
         }
 
         public void CheckSelf(string caller, string username)
@@ -199,89 +182,6 @@ namespace Backend
             lock (sync)
             {
                 return ToContact(GetUser(username), 0);
-            }
-        }
-
-        public Contact[] LookupContacts(Contact pattern)
-        {
-            lock (sync)
-            {
-                if (pattern == null)
-                {
-                    return new Contact[0];
-                }
-                return data.Users.Select(u => ToContact(u, 0)).Where(c =>
-                    Matches(pattern.username, c.username) && Matches(pattern.fname, c.fname) && Matches(pattern.lname, c.lname)
-                    && Matches(pattern.email, c.email) && Matches(pattern.alias, c.alias)
-                    && (pattern.id == null || pattern.id == c.id) && (pattern.type == null || pattern.type == c.type)).ToArray();
-            }
-        }
-
-        private static bool Matches(string pattern, string value)
-        {
-            return string.IsNullOrEmpty(pattern) || Names.Equals(pattern, value);
-        }
-
-        public void UpdateContact(string caller, Contact c)
-        {
-            lock (sync)
-            {
-                UserRecord u = GetUser(caller);
-                if (c == null)
-                {
-                    throw new ServiceException("no contact given");
-                }
-                if (c.username != null && !Names.Equals(c.username, caller))
-                {
-                    throw new ServiceException("authenticated as " + caller + ", not as " + c.username);
-                }
-                u.Fname = c.fname ?? u.Fname;
-                u.Lname = c.lname ?? u.Lname;
-                u.Email = c.email ?? u.Email;
-                u.Alias = c.alias ?? u.Alias;
-                foreach (NetworkRecord n in data.Networks.Where(n => FindMember(n, u.Username) != null))
-                {
-                    NotifyMembers(n, NotificationType.UpdateMemberContact, u.Username, u.Username);
-                }
-                Save();
-            }
-        }
-
-        public void ChangePassword(string username, string password)
-        {
-            lock (sync)
-            {
-                if (string.IsNullOrEmpty(password))
-                {
-                    throw new ServiceException("the password is empty");
-                }
-                GetUser(username).PasswordSha1 = StoredPassword(password);
-                Save();
-            }
-        }
-
-        // Removes the user: from every network (the ones it owns are deleted) and its queue.
-        public void DeleteUser(string username)
-        {
-            lock (sync)
-            {
-                UserRecord u = GetUser(username);
-                foreach (NetworkRecord n in data.Networks.ToList())
-                {
-                    if (Names.Equals(n.Owner, u.Username))
-                    {
-                        data.Networks.Remove(n);
-                        NotifyMembers(n, NotificationType.DeleteNetwork, null, u.Username);
-                    }
-                    else if (FindMember(n, u.Username) is MemberRecord m)
-                    {
-                        n.Members.Remove(m);
-                        NotifyMembers(n, NotificationType.DeleteNetworkMember, u.Username);
-                    }
-                }
-                data.Users.Remove(u);
-                data.Notifications.RemoveAll(x => Names.Equals(x.Recipient, u.Username));
-                Save();
             }
         }
 
@@ -306,7 +206,7 @@ namespace Backend
             }
         }
 
-        public Network AddNetwork(string owner, string name, string[] members, int type, string access)
+        public long AddNetwork(string owner, string name)
         {
             lock (sync)
             {
@@ -315,22 +215,11 @@ namespace Backend
                 {
                     throw new ServiceException("the network name is empty");
                 }
-                foreach (string m in members ?? new string[0])
-                {
-                    GetUser(m);
-                }
-                var n = new NetworkRecord { Id = ++data.LastNetworkId, Name = name, Owner = u.Username, Type = type, Access = access };
+                var n = new NetworkRecord { Id = ++data.LastNetworkId, Name = name, Owner = u.Username };
                 n.Members.Add(new MemberRecord { Username = u.Username, Status = 1, InviteKind = 0 });
                 data.Networks.Add(n);
-                foreach (string m in (members ?? new string[0]).Distinct(Names))
-                {
-                    if (FindMember(n, m) == null)
-                    {
-                        Invite(n, GetUser(m), 0);
-                    }
-                }
                 Save();
-                return ToNetwork(n);
+                return n.Id;
             }
         }
 
@@ -369,23 +258,6 @@ namespace Backend
                     throw new ServiceException("no user has the e-mail address " + email);
                 }
                 MemberRecord m = Invite(n, u, 1);
-                Save();
-                return ToMember(m);
-            }
-        }
-
-        public Member InviteNetworkMemberByUser(long netId, RallaLix.VellaVel.User user, Contact contact)
-        {
-            lock (sync)
-            {
-                NetworkRecord n = GetNetworkRecord(netId);
-                string username = user?.username ?? contact?.username;
-                UserRecord u = FindUser(username);
-                if (u == null)
-                {
-                    u = CreateUser(username, user?.password, contact?.fname, contact?.lname, contact?.email, contact?.alias);
-                }
-                MemberRecord m = Invite(n, u, 0);
                 Save();
                 return ToMember(m);
             }
@@ -488,25 +360,6 @@ namespace Backend
             }
         }
 
-        public SystemNotification[] GetSystemNotifications()
-        {
-            lock (sync)
-            {
-                return data.Notices.Select(x => new SystemNotification { id = x.Id, message = x.Message }).ToArray();
-            }
-        }
-
-        public long AddNotice(string message)
-        {
-            lock (sync)
-            {
-                var notice = new NoticeRecord { Id = ++data.LastNoticeId, Message = message };
-                data.Notices.Add(notice);
-                Save();
-                return notice.Id;
-            }
-        }
-
         // ---- update version file, forgot account ----
 
         // The three version strings, or null when there is no version file.
@@ -564,7 +417,7 @@ namespace Backend
                 sb.AppendLine("networks:");
                 foreach (NetworkRecord n in data.Networks)
                 {
-                    sb.AppendFormat("  {0} '{1}' owner={2} type={3} access='{4}'\n", n.Id, n.Name, n.Owner, n.Type, n.Access);
+                    sb.AppendFormat("  {0} '{1}' owner={2}\n", n.Id, n.Name, n.Owner);
                     foreach (MemberRecord m in n.Members)
                     {
                         sb.AppendFormat("    {0} {1} (by {2})\n", m.Username, m.Status == 1 ? "joined" : "invited", m.InviteKind == 1 ? "e-mail" : "user id");
@@ -574,11 +427,6 @@ namespace Backend
                 foreach (NotificationRecord x in data.Notifications)
                 {
                     sb.AppendFormat("  {0}: #{1} {2} network={3} member={4}\n", x.Recipient, x.Id, (NotificationType)x.Type, x.Network, x.Member);
-                }
-                sb.AppendLine("system notices:");
-                foreach (NoticeRecord x in data.Notices)
-                {
-                    sb.AppendFormat("  #{0} {1}\n", x.Id, x.Message);
                 }
                 sb.AppendLine("reminders:");
                 foreach (ReminderRecord x in data.Reminders)

@@ -129,7 +129,7 @@ static volatile int g_debug = WARN;
 static struct {
     int inited, starting, next_id, route_rules;
     sess_t *cur;
-    struct kv *params, *p2pparams;
+    struct kv *params;
     struct conn *conns;
     struct pend *pends;
     struct waiter *waits;
@@ -605,7 +605,7 @@ static void got_packet(sess_t *s, const char *from, char *b64)
         pthread_mutex_unlock(&g_mu);
         return;
     }
-    for (struct rule *r = G.rules; r && np < 64; r = r->next)
+    for (struct rule *r = G.route_rules ? G.rules : NULL; r && np < 64; r = r->next)
         if (r->in && (!r->peer || !*r->peer || strcmp(r->peer, from) == 0))
             procs[np++] = r->in;
     struct pkt **t = &G.pkts, *drop = NULL;
@@ -648,6 +648,7 @@ static void handle_line(sess_t *s, char *line)
         snprintf(gen, sizeof gen, "conn-%d", p->id);
         p->name = sdup(*f[4] ? f[4] : gen);
         p->enc = atoi(f[5]);
+        logm(INFO, "connection request %s from %s (%s), encryption %s", p->name, f[2], f[3], f[5]);
         pthread_mutex_lock(&g_mu);
         int mine = is_mine(s);
         if (mine) {
@@ -661,7 +662,6 @@ static void handle_line(sess_t *s, char *line)
             free_pend(p);
             return;
         }
-        logm(INFO, "connection request %s from %s (%s), encryption %s", p->name, f[2], f[3], f[5]);
         LCALL(s, new_connection, f[2], *f[4] ? f[4] : gen, atoi(f[5]), f[6]);
     } else if (strcmp(f[0], "OPENED") == 0) { /* OPENED id OK ip | OPENED id ERR reason */
         int id = atoi(f[1]), ok = strcmp(f[2], "OK") == 0;
@@ -753,7 +753,7 @@ static void *reader_main(void *arg)
         if (fd < 0) /* stopped (or the wait failed) */
             break;
         pthread_mutex_lock(&g_mu);
-        if (fd >= 0 && !s->ended) {
+        if (!s->ended) {
             pthread_mutex_lock(&snd_mu);
             s->fd = fd;
             pthread_mutex_unlock(&snd_mu);
@@ -886,13 +886,16 @@ void destroy_p2p_native(void)
 
 /* ---- exports: parameters ---- */
 
+/* t: where the value is kept, NULL for the p2pparams, which this engine only logs. */
 static void set_param(struct kv **t, const char *kind, const char *name, const char *val)
 {
     if (!name || !*name)
         return;
-    pthread_mutex_lock(&g_mu);
-    kv_set(t, name, val);
-    pthread_mutex_unlock(&g_mu);
+    if (t) {
+        pthread_mutex_lock(&g_mu);
+        kv_set(t, name, val);
+        pthread_mutex_unlock(&g_mu);
+    }
     if (t == &G.params && strcmp(name, "debug") == 0) {
         int d = atoi(nz(val));
         g_debug = d < MESG ? MESG : d > NONE ? NONE : d;
@@ -901,7 +904,7 @@ static void set_param(struct kv **t, const char *kind, const char *name, const c
 }
 
 void set_param_strn_p2p_native(const char *name, const char *val) { set_param(&G.params, "param", name, val); }
-void set_p2pparam_strn_p2p_native(const char *name, const char *val) { set_param(&G.p2pparams, "p2pparam", name, val); }
+void set_p2pparam_strn_p2p_native(const char *name, const char *val) { set_param(NULL, "p2pparam", name, val); }
 
 void set_param_intn_p2p_native(const char *name, int val)
 {
@@ -914,7 +917,7 @@ void set_p2pparam_intn_p2p_native(const char *name, int val)
 {
     char v[16];
     snprintf(v, sizeof v, "%d", val);
-    set_param(&G.p2pparams, "p2pparam", name, v);
+    set_param(NULL, "p2pparam", name, v);
 }
 
 void cleanup_param_all_p2p_native(void)
@@ -1074,7 +1077,7 @@ static int do_open(const char *peer, const char *nconn, int enc, const char *ada
             return open_failed(h, peer, 4, "cannot send ACCEPT");
         }
         pthread_mutex_lock(&g_mu);
-        if (G.cur == s)
+        if (is_mine(s))
             add_conn(peer, p->name, p->ip, 1, 0, p->enc);
         pthread_mutex_unlock(&g_mu);
         logm(INFO, "accepted %s from %s (%s)", p->name, peer, p->ip);
@@ -1084,11 +1087,11 @@ static int do_open(const char *peer, const char *nconn, int enc, const char *ada
     }
     struct conn *c = *find_conn(peer);
     if (c) { /* already connected */
-        int role = c->role, init = c->initiator;
+        int role = c->role, init = c->initiator, cenc = c->enc;
         copyz(ip, sizeof ip, c->ip);
         pthread_mutex_unlock(&g_mu);
         logm(INFO, "already connected to %s (%s)", peer, ip);
-        return opened_ok(h, ci, peer, ip, role, init, enc, 3);
+        return opened_ok(h, ci, peer, ip, role, init, cenc, 3);
     }
     if (s->has_reader && pthread_equal(s->reader, pthread_self())) {
         pthread_mutex_unlock(&g_mu);
@@ -1119,13 +1122,13 @@ static int do_open(const char *peer, const char *nconn, int enc, const char *ada
     while (sent == 0 && w->state == 0 && pthread_cond_timedwait(&g_cv, &g_mu, &dl) != ETIMEDOUT)
         ;
     int state = w->state;
-    if (state == 1 && G.cur == s && !s->ended)
+    if (state == 1 && is_mine(s))
         add_conn(peer, name, w->ip, 0, 1, enc);
     else if (state == 1)
         state = -1, copyz(w->why, sizeof w->why, "stopped");
     copyz(ip, sizeof ip, w->ip);
     copyz(why, sizeof why, sent ? "cannot send OPEN" : state == 0 ? "no answer" : w->why);
-    if (sent == 0 && state == 0 && w->linked)
+    if (sent == 0 && state == 0)
         w->abandoned = 1; /* stays listed until the answer (or stop) comes */
     else {
         if (w->linked)
@@ -1204,7 +1207,7 @@ int get_ip_p2pconn_native(const char *peer, char *buf)
     pthread_mutex_lock(&g_mu);
     struct conn *c = *find_conn(peer);
     if (c && buf) {
-        copyz(buf, 16, c->ip); /* the managed StringBuilder holds 16 */
+        copyz(buf, 48, c->ip); /* the managed StringBuilder holds 48 */
         r = 0;
     }
     pthread_mutex_unlock(&g_mu);
@@ -1280,20 +1283,18 @@ void send_peer_p2ppkt_native(const char *peer, const unsigned char *data, int n)
     int np = 0;
     if (!peer || !*peer || !data || n <= 0)
         return;
+    pthread_mutex_lock(&g_mu);
+    for (struct rule *ru = G.route_rules ? G.rules : NULL; ru && np < 64; ru = ru->next)
+        if (ru->out && (!ru->peer || !*ru->peer || strcmp(ru->peer, peer) == 0))
+            procs[np++] = ru->out;
+    pthread_mutex_unlock(&g_mu);
+    for (int i = 0; i < np; i++) /* the out procs see the packet before it goes */
+        procs[i]((void *)data, n, peer);
     char *b64 = b64_encode(data, n);
     const char *pk[] = { "PKT", peer, b64 };
     int r = send_cur(3, pk);
     free(b64);
     logm(MESG, "packet of %d bytes to %s%s", n, peer, r < 0 ? " not sent" : "");
-    if (r < 0)
-        return;
-    pthread_mutex_lock(&g_mu);
-    for (struct rule *ru = G.rules; ru && np < 64; ru = ru->next)
-        if (ru->out && (!ru->peer || !*ru->peer || strcmp(ru->peer, peer) == 0))
-            procs[np++] = ru->out;
-    pthread_mutex_unlock(&g_mu);
-    for (int i = 0; i < np; i++)
-        procs[i]((void *)data, n, peer);
 }
 
 void send_p2ppkt_native(const unsigned char *data, int n)

@@ -48,7 +48,6 @@ namespace RallaLix
         public P2PConfigSettings(string fileName)
         {
             XmlDocument xdoc = new XmlDocument();
-            xdoc.XmlResolver = null;
             xdoc.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName));
             foreach (XmlElement node in xdoc.GetElementsByTagName("P2PSetting"))
             {

@@ -15,13 +15,8 @@ namespace RallaLix.UI
     /// </summary>
     public class UserForm : Form
     {
-        private TypeWindow typeWindow;
-        private ReadOnlyNetworkCollection networks;
-
         public UserForm(TypeWindow type, ReadOnlyNetworkCollection networks)
         {
-            this.typeWindow = type;
-            this.networks = networks;
             this.Text = (type == TypeWindow.AddRemUser) ? Settings.Default.ADD_USER_TONETWORK_MENU : Settings.Default.CREATE_NETWORK_MENU;
         }
     }

@@ -9,10 +9,7 @@ namespace RallaLix.UI.Utils
     public delegate void OptionsEventHandler<T>(T newValue);
 
     public enum ProxyType { Http, Https, Socks4, Socks5, Socks }
-}
 
-namespace RallaLix.UI.Utils
-{
     /// <summary>
     /// Hands the options to the P2P engine: the application options (firewall, retries, port
     /// forwarding, encryption, priority) and the proxy.
