@@ -337,6 +337,8 @@ namespace Backend
                     throw new ServiceException("only the owner " + n.Owner + " can delete network " + n.Id);
                 }
                 data.Networks.Remove(n);
+                // What was still queued about the network would name one that no longer exists.
+                data.Notifications.RemoveAll(x => x.Network == n.Id);
                 NotifyMembers(n, NotificationType.DeleteNetwork, null, caller);
                 Save();
             }
