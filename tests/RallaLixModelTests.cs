@@ -184,14 +184,28 @@ public class RallaLixModelTests
     }
 
     [Fact]
-    public void LockerBlocksChecksAndTicksWhileLocked()
+    public void LockerBlocksChecksAndTicksOnTheThreadThatMadeItWhileLocked()
     {
-        Locker locker = new Locker();
+        // Made on a UI thread beside a form, as the program makes it; locked and unlocked from
+        // another thread, as the session worker does. Each event names the thread it ran on.
+        Locker locker = null;
+        Form form = null;
         List<string> events = new List<string>();
         List<bool> ticks = new List<bool>();
-        locker.OnStart += state => events.Add("start");
-        locker.OnStop += state => events.Add("stop");
-        locker.OnTick += state => { lock (ticks) ticks.Add((bool)state); };
+        var made = new ManualResetEvent(false);
+        Thread ui = null;
+        ui = new Thread(() =>
+        {
+            form = new Form();
+            locker = new Locker();
+            locker.OnStart += state => events.Add(Thread.CurrentThread == ui ? "start" : "start elsewhere");
+            locker.OnStop += state => events.Add(Thread.CurrentThread == ui ? "stop" : "stop elsewhere");
+            locker.OnTick += state => { if (Thread.CurrentThread == ui) ticks.Add((bool)state); };
+            made.Set();
+            Application.Run(form);
+        });
+        ui.Start();
+        made.WaitOne();
 
         locker.IsLocked = true;
         Thread check = new Thread(locker.Check);
@@ -200,9 +214,11 @@ public class RallaLixModelTests
         locker.IsLocked = false;
         Assert.True(check.Join(1000));
 
+        RallaLixTests.WaitFor(() => events.Count == 2);
+        form.Invoke((Action)form.Close);
+        ui.Join();
         Assert.Equal(new[] { "start", "stop" }, events);
-        lock (ticks)
-            Assert.True(ticks.Count >= 2 && ticks[0] != ticks[1]);
+        Assert.True(ticks.Count >= 2 && ticks[0] != ticks[1]);
     }
 
     public class AnswerWindow : Form, IBaseWindow

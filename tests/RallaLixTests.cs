@@ -194,29 +194,34 @@ public class RallaLixTests
         LeafClientApp.Locker.LogOutLocker.Check();
     }
 
-    [Fact]
-    public void StartReachesTheTrayAndASecondStartIsToldItRuns()
-    {
-        Assert.True(form.IsReady);
-        Assert.Equal(LogInState.LOGGED_OUT, form.LogInState);
-        // Logged out: Properties on, the shared folders off.
-        Assert.True(OnUi(() => FindMenu("miCon_Properties").Enabled && !FindMenu("miCon_ViewFolders").Enabled));
-
-        string shown = null;
-        var second = new Thread(() =>
-        {
-            LeafControlsTests.PressWhenShown<MessageForm>("btnCancel", box => shown = box.Controls.Find("lblMessage", true)[0].Text);
-            RallaLix.LeafService.Client.ActivateCurrentApp();
-        });
-        second.SetApartmentState(ApartmentState.STA);
-        second.Start();
-        Assert.True(second.Join(30000));
-        Assert.Equal(string.Format(NorvaLor.Resources.CLIENT_ALREADY_RUNNING, NorvaLor.Resources.APP_NAME), shown);
-    }
-
     static ToolStripMenuItem FindMenu(string name)
     {
         return (ToolStripMenuItem)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+    }
+
+    // The tray's View Profile hands the profile page to the shell: here xdg-open, a recording one
+    // first on PATH.
+    [Fact]
+    public void ViewProfileOpensTheProfilePageThroughTheShell()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "xdg-open-" + Guid.NewGuid().ToString("N"));
+        string opened = Path.Combine(dir, "opened");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+        Process.Start("chmod", "+x " + Path.Combine(dir, "xdg-open")).WaitForExit();
+        string path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+        try
+        {
+            form.Invoke((Action)(() => FindMenu("miCon_EditProfile").PerformClick()));
+            WaitFor(() => File.Exists(opened));
+            var settings = (SettingsBase)typeof(LeafClientApp).Assembly.GetType("RallaLix.Properties.Settings").GetProperty("Default").GetValue(null, null);
+            Assert.Equal(settings["LINK_VIEW_PROFILE"] + "\n", File.ReadAllText(opened));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
     }
 
     [Fact]
@@ -457,6 +462,65 @@ public class RallaLixTests
             p2p.Encryption = false;
             Options.Instance.AppOptions.EnableLogFile = false;
             Options.Instance.SaveOptions();
+        }
+    }
+}
+
+/// <summary>
+/// The program started as the README starts it, with a home and temp folder of its own (its
+/// options, database, single-instance lock and IPC socket live there), on the tests' display.
+/// </summary>
+public class RallaLixStartTests
+{
+    static readonly string root = Path.Combine(Path.GetTempPath(), "rallalix-start-" + Guid.NewGuid().ToString("N"));
+
+    static Process Run(string file, string arguments)
+    {
+        var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = RallaLixApp.Bin };
+        info.EnvironmentVariables["HOME"] = Path.Combine(root, "home");
+        info.EnvironmentVariables["TMPDIR"] = Path.Combine(root, "tmp");
+        return Process.Start(info);
+    }
+
+    // Whether PelnoRex's RallaLixService, as another program of the user's, finds the client ready.
+    static bool FoundOverIpc()
+    {
+        Process find = Run("csharp", "-r:PelnoRex.dll -r:RallaLix.Model.dll -e \"using (var s = new PelnoRex.RallaLixService()) print(s.InitializeLeafInstance() != null);\"");
+        string found = find.StandardOutput.ReadToEnd();
+        find.WaitForExit();
+        return found.Trim() == "True";
+    }
+
+    [Fact]
+    public void StartReachesTheTrayAndASecondStartStopsWhileItRuns()
+    {
+        Directory.CreateDirectory(Path.Combine(root, "home"));
+        Directory.CreateDirectory(Path.Combine(root, "tmp"));
+        // Its database comes from the install folder, as after LeafRegasm's inituserenv.
+        Directory.CreateDirectory(Path.Combine(root, "Remote"));
+        Run("ln", string.Format("-s \"{0}\" \"{1}\"", RallaLixApp.Bin, Path.Combine(root, "Remote", "bin"))).WaitForExit();
+        Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\ZENTAVEL\DalvaVia Remote", "Install_Dir", root);
+
+        Process first = Run("mono", "RallaLix.exe");
+        try
+        {
+            // Its main form has loaded and its IPC server answers.
+            RallaLixTests.WaitFor(FoundOverIpc);
+
+            // The second is told over IPC that the first runs; answered, it stops before a P2P
+            // session of its own.
+            Process second = Run("mono", "RallaLix.exe");
+            Process answer = Run("timeout", "30 xdotool search --sync --name ^" + NorvaLor.Resources.BTNCANCEL + "$ windowfocus --sync key Return");
+            answer.WaitForExit();
+            Assert.Equal(0, answer.ExitCode);
+            Assert.True(second.WaitForExit(30000));
+            Assert.DoesNotContain("P2P initializing", second.StandardOutput.ReadToEnd());
+            Assert.False(first.HasExited);
+            Assert.True(FoundOverIpc());
+        }
+        finally
+        {
+            first.Kill();
         }
     }
 }

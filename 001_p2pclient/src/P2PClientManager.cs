@@ -325,8 +325,9 @@ namespace p2pclient
             set_p2pparam_intn_p2p(name, val);
         }
         /// <summary>
-        /// Opens a connection to peerName. It returns -1 without calling native code unless a Start
-        /// has run since the last Init, Destroy or Stop. Otherwise it returns the native result.
+        /// Opens a connection to peerName. It returns -1 without calling native code unless a
+        /// successful Start has run since the last Init, Destroy or Stop. Otherwise it returns the
+        /// native result.
         /// p2pConnInfo is sent in and is overwritten with what the native side leaves in the block.
         /// </summary>
         public int openConn(string peerName, P2PConnPgrsHandler p2pConnPgrsHndlr, ref P2PConnInfo p2pConnInfo)

@@ -7,7 +7,6 @@
 //   ACCEPT id from            -> opener gets OPENED id OK peer-ip
 //   REJECT id from reason     -> opener gets OPENED id ERR reason (ERR gone if the peer goes first)
 //   CLOSE peer                -> peer gets CLOSE from
-//   PKT peer base64           -> peer gets PKT from base64
 //   LOGOUT or closing         -> every other client gets GONE user
 // A second LOGIN of a user sends the first connection TERMINATE 1 and closes it.
 using System;
@@ -171,12 +170,6 @@ namespace Backend
                         if (online.TryGetValue(Field(f, 1), out peer))
                         {
                             peer.Send("CLOSE", s.User);
-                        }
-                        break;
-                    case "PKT":
-                        if (online.TryGetValue(Field(f, 1), out peer))
-                        {
-                            peer.Send("PKT", s.User, Field(f, 2));
                         }
                         break;
                     case "LOGOUT":

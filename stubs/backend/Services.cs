@@ -29,18 +29,12 @@ namespace Backend
                     return store.GetNetworks((string)a[0]).Cast<object>().ToArray();
                 case "getNetwork":
                     return store.GetNetwork((long)a[0]);
-                case "deleteNetwork":
-                    store.DeleteNetwork((long)a[0], caller);
-                    return null;
                 case "inviteNetworkMember":
                     return store.InviteNetworkMember((long)a[0], (string)a[1]);
                 case "inviteNetworkMemberByEmail":
                     return store.InviteNetworkMemberByEmail((long)a[0], (string)a[1]);
                 case "acceptNetworkInvite":
                     store.AcceptNetworkInvite((long)a[0], (string)a[1]);
-                    return null;
-                case "declineNetworkInvite":
-                    store.DeclineNetworkInvite((long)a[0], (string)a[1]);
                     return null;
                 case "leaveNetwork":
                     store.LeaveNetwork((long)a[0], (string)a[1]);

@@ -279,22 +279,6 @@ namespace Backend
             }
         }
 
-        public void DeclineNetworkInvite(long netId, string username)
-        {
-            lock (sync)
-            {
-                NetworkRecord n = GetNetworkRecord(netId);
-                MemberRecord m = GetMember(n, username);
-                if (m.Status != 0)
-                {
-                    throw new ServiceException(m.Username + " has already joined network " + n.Id);
-                }
-                n.Members.Remove(m);
-                NotifyMembers(n, NotificationType.DeclineNetworkInvite, m.Username);
-                Save();
-            }
-        }
-
         public void LeaveNetwork(long netId, string username)
         {
             lock (sync)
@@ -323,23 +307,6 @@ namespace Backend
                 }
                 NotifyMembers(n, NotificationType.DeleteNetworkMember, m.Username);
                 n.Members.Remove(m);
-                Save();
-            }
-        }
-
-        public void DeleteNetwork(long netId, string caller)
-        {
-            lock (sync)
-            {
-                NetworkRecord n = GetNetworkRecord(netId);
-                if (!Names.Equals(n.Owner, caller))
-                {
-                    throw new ServiceException("only the owner " + n.Owner + " can delete network " + n.Id);
-                }
-                data.Networks.Remove(n);
-                // What was still queued about the network would name one that no longer exists.
-                data.Notifications.RemoveAll(x => x.Network == n.Id);
-                NotifyMembers(n, NotificationType.DeleteNetwork, null, caller);
                 Save();
             }
         }

@@ -1,8 +1,8 @@
 /* Stand-in for the native P2P engine (lnp2pnative.dll) that p2pclient.P2PClientManager imports.
    It does the engine's work over a small broker that is part of the backend stand-in: one TCP
    connection to peer_host:peer_port carrying UTF-8 lines of tab-separated fields (LOGIN, OPEN,
-   NEW, ACCEPT, REJECT, OPENED, CLOSE, PKT, GONE, LOGOUT, TERMINATE). A connection to a peer is an
-   agreement made through the broker, packets are relayed by it, and the "virtual address" is the
+   NEW, ACCEPT, REJECT, OPENED, CLOSE, GONE, LOGOUT, TERMINATE). A connection to a peer is an
+   agreement made through the broker, which carries no packets, and the "virtual address" is the
    address the broker sees. There is no licence server: a licence block handed to it is refused
    through license_error and nothing is logged in. Hosts and ports come only from set_param_*.
    Listener callbacks come from one reader thread and never after stop_p2p_native returns; the
@@ -74,8 +74,6 @@ typedef struct __attribute__((packed)) {
 
 typedef struct { int32_t id; char *str; } P2PLicense;
 
-typedef void (*PacketProc)(void *buf, int n, const char *peer);
-
 _Static_assert(sizeof(P2PListener) == 72, "P2PListener");
 _Static_assert(sizeof(P2PLogListener) == 16, "P2PLogListener");
 _Static_assert(sizeof(P2PAdapterListener) == 32, "P2PAdapterListener");
@@ -92,7 +90,6 @@ enum { MESG, INFO, WARN, FAIL, NONE };                 /* the debug levels */
 #define OPEN_MS 20000                                   /* waiting for OPENED */
 #define RETRY_MS 2000                                   /* between logins after a loss */
 #define MAX_LINE (16 << 20)                             /* longest line taken from the broker */
-#define MAX_QUEUED 256                                  /* packets kept per peer for recv */
 
 /* One login to the broker, from start to stop (or TERMINATE). */
 typedef struct sess {
@@ -114,8 +111,7 @@ struct kv { struct kv *next; char *k, *v; };
 struct conn { struct conn *next; char *peer, *name; char ip[48]; int role, initiator, enc; };
 struct pend { struct pend *next; int id, enc; char *from, *name; char ip[48]; };
 struct waiter { struct waiter *next; int id, state, linked, abandoned; char *peer; char ip[48]; char why[256]; };
-struct rule { struct rule *next; char *src, *dst, *peer; int sport, dport, proto, dir; PacketProc in, out; };
-struct pkt { struct pkt *next; char *peer; int n; unsigned char data[]; };
+struct rule { struct rule *next; char *src, *dst, *peer; int sport, dport, proto, dir; };
 
 /* Lock order: cb_mu -> g_mu -> snd_mu, and log_mu -> g_mu; no callback runs under g_mu/snd_mu. */
 static pthread_mutex_t g_mu = PTHREAD_MUTEX_INITIALIZER;   /* everything in G and sess flags */
@@ -127,14 +123,13 @@ static P2PLogListener *g_log;
 static volatile int g_debug = WARN;
 
 static struct {
-    int inited, starting, next_id, route_rules;
+    int inited, starting, next_id;
     sess_t *cur;
     struct kv *params;
     struct conn *conns;
     struct pend *pends;
     struct waiter *waits;
     struct rule *rules;
-    struct pkt *pkts;
 } G;
 
 __attribute__((constructor)) static void lib_init(void)
@@ -231,40 +226,6 @@ static void kv_clear(struct kv **t)
         free(e->v);
         free(e);
     }
-}
-
-static const char B64[] = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
-
-static char *b64_encode(const unsigned char *p, int n)
-{
-    char *out = malloc((size_t)(n + 2) / 3 * 4 + 1), *o = out;
-    for (int i = 0; i < n; i += 3) {
-        unsigned v = p[i] << 16 | (i + 1 < n ? p[i + 1] << 8 : 0) | (i + 2 < n ? p[i + 2] : 0);
-        *o++ = B64[v >> 18];
-        *o++ = B64[v >> 12 & 63];
-        *o++ = i + 1 < n ? B64[v >> 6 & 63] : '=';
-        *o++ = i + 2 < n ? B64[v & 63] : '=';
-    }
-    *o = 0;
-    return out;
-}
-
-/* Decodes in place; the number of bytes (characters outside the alphabet are skipped). */
-static int b64_decode(char *s)
-{
-    unsigned v = 0;
-    int bits = 0, n = 0;
-    for (char *p = s; *p && *p != '='; p++) {
-        const char *c = strchr(B64, *p);
-        if (!c)
-            continue;
-        v = v << 6 | (unsigned)(c - B64);
-        if ((bits += 6) >= 8) {
-            bits -= 8;
-            s[n++] = (char)(v >> bits);
-        }
-    }
-    return n;
 }
 
 /* ---- the broker connection ---- */
@@ -596,45 +557,6 @@ static void peer_closed(sess_t *s, const char *peer, int gone)
     free_conn(c);
 }
 
-static void got_packet(sess_t *s, const char *from, char *b64)
-{
-    PacketProc procs[64];
-    int np = 0, n = b64_decode(b64), queued = 0;
-    pthread_mutex_lock(&g_mu);
-    if (!is_mine(s)) {
-        pthread_mutex_unlock(&g_mu);
-        return;
-    }
-    for (struct rule *r = G.route_rules ? G.rules : NULL; r && np < 64; r = r->next)
-        if (r->in && (!r->peer || !*r->peer || strcmp(r->peer, from) == 0))
-            procs[np++] = r->in;
-    struct pkt **t = &G.pkts, *drop = NULL;
-    for (; *t; t = &(*t)->next)
-        if (strcmp((*t)->peer, from) == 0 && ++queued == 1)
-            drop = *t;
-    struct pkt *p = malloc(sizeof *p + (size_t)n + 1);
-    p->next = NULL;
-    p->peer = sdup(from);
-    p->n = n;
-    memcpy(p->data, b64, (size_t)n);
-    *t = p;
-    if (queued >= MAX_QUEUED) { /* the oldest one from this peer makes room */
-        for (t = &G.pkts; *t != drop; t = &(*t)->next)
-            ;
-        *t = drop->next;
-        free(drop->peer);
-        free(drop);
-    }
-    pthread_mutex_unlock(&g_mu);
-    logm(MESG, "packet of %d bytes from %s", n, from);
-    for (int i = 0; i < np; i++) {
-        pthread_mutex_lock(&cb_mu);
-        if (s->live)
-            procs[i](b64, n, from);
-        pthread_mutex_unlock(&cb_mu);
-    }
-}
-
 static void handle_line(sess_t *s, char *line)
 {
     char *f[8];
@@ -693,8 +615,6 @@ static void handle_line(sess_t *s, char *line)
         peer_closed(s, f[1], 0);
     } else if (strcmp(f[0], "GONE") == 0) {
         peer_closed(s, f[1], 1);
-    } else if (strcmp(f[0], "PKT") == 0) {
-        got_packet(s, f[1], f[2]);
     } else if (strcmp(f[0], "TERMINATE") == 0) {
         int flag = atoi(f[1]);
         pthread_mutex_lock(&g_mu);
@@ -866,7 +786,6 @@ void destroy_p2p_native(void)
     pthread_mutex_unlock(&log_mu);
     pthread_mutex_lock(&g_mu);
     G.inited = 0;
-    G.route_rules = 0;
     while (G.rules) {
         struct rule *r = G.rules;
         G.rules = r->next;
@@ -874,12 +793,6 @@ void destroy_p2p_native(void)
         free(r->dst);
         free(r->peer);
         free(r);
-    }
-    while (G.pkts) {
-        struct pkt *p = G.pkts;
-        G.pkts = p->next;
-        free(p->peer);
-        free(p);
     }
     pthread_mutex_unlock(&g_mu);
 }
@@ -1044,10 +957,10 @@ static int open_failed(P2PConnPgrsHandler *h, const char *peer, int code, const 
     return -code;
 }
 
-/* Every open_* variant: answers a pending request named nconn from peer (named), completes at
+/* Both open_* exports: answers a pending request named nconn from peer (named), completes at
    once for a connected peer, or asks the broker and waits for the answer. */
-static int do_open(const char *peer, const char *nconn, int enc, const char *adata, int mtype,
-                   P2PConnPgrsHandler *h, P2PConnInfo *ci, int named)
+static int do_open(const char *peer, const char *nconn, int enc, P2PConnPgrsHandler *h,
+                   P2PConnInfo *ci, int named)
 {
     char ids[16], encs[16], ip[48], name[256], why[256];
     peer = nz(peer);
@@ -1110,8 +1023,8 @@ static int do_open(const char *peer, const char *nconn, int enc, const char *ada
         copyz(name, sizeof name, nconn);
     else
         snprintf(name, sizeof name, "conn-%s", ids);
-    const char *op[] = { "OPEN", ids, peer, nconn, encs, nz(adata) };
-    logm(INFO, "opening %s to %s (encryption %d, mtype %d)", name, peer, enc, mtype);
+    const char *op[] = { "OPEN", ids, peer, nconn, encs, "" }; /* no app data */
+    logm(INFO, "opening %s to %s (encryption %d)", name, peer, enc);
     int sent = send_cur(6, op);
     if (sent == 0)
         HCALL(h, progress_next, peer);
@@ -1144,24 +1057,10 @@ static int do_open(const char *peer, const char *nconn, int enc, const char *ada
     return open_failed(h, peer, sent ? 4 : state == 0 ? 2 : 1, why);
 }
 
-int open_p2pconn_native(const char *peer, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, 0, NULL, 0, h, ci, 0); }
-int open_mtype_p2pconn_native(const char *peer, int mtype, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, 0, NULL, mtype, h, ci, 0); }
 int open_enc_p2pconn_native(const char *peer, int enc, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, enc, NULL, 0, h, ci, 0); }
-int open_enc_mtype_p2pconn_native(const char *peer, int enc, int mtype, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, enc, NULL, mtype, h, ci, 0); }
-int open_adata_p2pconn_native(const char *peer, const char *adata, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, 0, adata, 0, h, ci, 0); }
-int open_adata_mtype_p2pconn_native(const char *peer, const char *adata, int mtype, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, 0, adata, mtype, h, ci, 0); }
-int open_enc_adata_p2pconn_native(const char *peer, int enc, const char *adata, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, enc, adata, 0, h, ci, 0); }
-int open_enc_adata_mtype_p2pconn_native(const char *peer, int enc, const char *adata, int mtype, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, NULL, enc, adata, mtype, h, ci, 0); }
+{ return do_open(peer, NULL, enc, h, ci, 0); }
 int open_named_p2pconn_native(const char *peer, const char *nconn, P2PConnPgrsHandler *h, P2PConnInfo *ci)
-{ return do_open(peer, nconn, 0, NULL, 0, h, ci, 1); }
+{ return do_open(peer, nconn, 0, h, ci, 1); }
 
 int reject_named_p2pconn_native(const char *peer, const char *nconn, const char *reason)
 {
@@ -1218,36 +1117,25 @@ int get_ip_p2pconn_native(const char *peer, char *buf)
 
 void apply_route_rules_p2p_native(int enable)
 {
-    pthread_mutex_lock(&g_mu);
-    G.route_rules = enable != 0;
-    pthread_mutex_unlock(&g_mu);
     logm(INFO, "route rules %s", enable ? "applied" : "not applied");
 }
 
-static int add_rule(const char *src, int sport, const char *dst, int dport, int proto, int dir,
-                    const char *peer, PacketProc in, PacketProc out)
+int add_route_rule_p2p_native(const char *src, int sport, const char *dst, int dport, int proto, int dir, const char *peer)
 {
     struct rule *r = calloc(1, sizeof *r), **t;
     r->src = src ? strdup(src) : NULL;
     r->dst = dst ? strdup(dst) : NULL;
     r->peer = peer ? strdup(peer) : NULL;
-    r->sport = sport, r->dport = dport, r->proto = proto, r->dir = dir, r->in = in, r->out = out;
+    r->sport = sport, r->dport = dport, r->proto = proto, r->dir = dir;
     pthread_mutex_lock(&g_mu);
     for (t = &G.rules; *t; t = &(*t)->next)
         ;
     *t = r;
     pthread_mutex_unlock(&g_mu);
-    logm(INFO, "route rule added: %s:%d -> %s:%d proto %d dir %d peer %s%s%s", src ? src : "*", sport,
-         dst ? dst : "*", dport, proto, dir, peer ? peer : "*", in ? " in-proc" : "", out ? " out-proc" : "");
+    logm(INFO, "route rule added: %s:%d -> %s:%d proto %d dir %d peer %s", src ? src : "*", sport,
+         dst ? dst : "*", dport, proto, dir, peer ? peer : "*");
     return 0;
 }
-
-int add_route_rule_p2p_native(const char *src, int sport, const char *dst, int dport, int proto, int dir, const char *peer)
-{ return add_rule(src, sport, dst, dport, proto, dir, peer, NULL, NULL); }
-int add_route_rule_inproc_p2p_native(const char *src, int sport, const char *dst, int dport, int proto, int dir, const char *peer, PacketProc in)
-{ return add_rule(src, sport, dst, dport, proto, dir, peer, in, NULL); }
-int add_route_rule_inoutproc_p2p_native(const char *src, int sport, const char *dst, int dport, int proto, int dir, const char *peer, PacketProc in, PacketProc out)
-{ return add_rule(src, sport, dst, dport, proto, dir, peer, in, out); }
 
 /* Strings match when both are NULL or both equal. */
 static int same_opt(const char *a, const char *b) { return (!a && !b) || (a && b && strcmp(a, b) == 0); }
@@ -1273,63 +1161,4 @@ int del_route_rule_p2p_native(const char *src, int sport, const char *dst, int d
     free(r->peer);
     free(r);
     return 0;
-}
-
-/* ---- exports: packets ---- */
-
-void send_peer_p2ppkt_native(const char *peer, const unsigned char *data, int n)
-{
-    PacketProc procs[64];
-    int np = 0;
-    if (!peer || !*peer || !data || n <= 0)
-        return;
-    pthread_mutex_lock(&g_mu);
-    for (struct rule *ru = G.route_rules ? G.rules : NULL; ru && np < 64; ru = ru->next)
-        if (ru->out && (!ru->peer || !*ru->peer || strcmp(ru->peer, peer) == 0))
-            procs[np++] = ru->out;
-    pthread_mutex_unlock(&g_mu);
-    for (int i = 0; i < np; i++) /* the out procs see the packet before it goes */
-        procs[i]((void *)data, n, peer);
-    char *b64 = b64_encode(data, n);
-    const char *pk[] = { "PKT", peer, b64 };
-    int r = send_cur(3, pk);
-    free(b64);
-    logm(MESG, "packet of %d bytes to %s%s", n, peer, r < 0 ? " not sent" : "");
-}
-
-void send_p2ppkt_native(const unsigned char *data, int n)
-{
-    char *peers[256];
-    int np = 0;
-    pthread_mutex_lock(&g_mu);
-    for (struct conn *c = G.conns; c && np < 256; c = c->next)
-        peers[np++] = sdup(c->peer);
-    pthread_mutex_unlock(&g_mu);
-    for (int i = 0; i < np; i++) {
-        send_peer_p2ppkt_native(peers[i], data, n);
-        free(peers[i]);
-    }
-}
-
-void recv_p2ppkt_native(const char *peer, unsigned char *buf, int n)
-{
-    struct pkt **t, *p = NULL;
-    if (!buf || n <= 0)
-        return;
-    pthread_mutex_lock(&g_mu);
-    for (t = &G.pkts; *t; t = &(*t)->next)
-        if (same((*t)->peer, peer)) {
-            p = *t;
-            *t = p->next;
-            break;
-        }
-    pthread_mutex_unlock(&g_mu);
-    int k = p ? (p->n < n ? p->n : n) : 0;
-    if (p)
-        memcpy(buf, p->data, (size_t)k);
-    memset(buf + k, 0, (size_t)(n - k));
-    if (p) {
-        free(p->peer);
-        free(p);
-    }
 }

@@ -1,6 +1,8 @@
 /* Stand-in for the shell32.dll functions that the programs call on their paths here (Mono on
-   Linux): folder paths, and opening a folder in the desktop's file browser, for which xdg-open
-   stands in for Explorer. A UNC path \\host\share becomes smb://host/share. */
+   Linux): folder paths, and opening a folder, an address or a document with the desktop's program
+   for it, for which xdg-open stands in for the shell. A UNC path \\host\share becomes
+   smb://host/share. */
+#include <pthread.h>
 #include <spawn.h>
 #include <stdint.h>
 #include <stdlib.h>
@@ -13,7 +15,6 @@
 #define CSIDL_COMMON_DESKTOPDIRECTORY 0x19
 #define CSIDL_WINDOWS 0x24
 #define CSIDL_SYSTEM 0x25
-#define CSIDL_SYSTEMX86 0x29
 
 extern char **environ;
 
@@ -29,7 +30,6 @@ int SHGetFolderPath(void *hwnd, int folder, void *token, int flags, char *path)
         strcat(path, "/Desktop");
         return S_OK;
     case CSIDL_SYSTEM:
-    case CSIDL_SYSTEMX86:
         strcpy(path, "/usr/lib");
         return S_OK;
     case CSIDL_WINDOWS:
@@ -81,21 +81,47 @@ void ILFree(void *pidl)
     free(pidl);
 }
 
-int SHOpenFolderAndSelectItems(const char *pidl, unsigned int count, void **items, int flags)
+/* Waits for xdg-open, so that it leaves no zombie behind. */
+static void *reap(void *pid)
 {
-    char *target = malloc(strlen(pidl) + 8);
+    waitpid((pid_t)(intptr_t)pid, NULL, 0);
+    return NULL;
+}
+
+/* Hands path to xdg-open; 0 once it runs. */
+static int xdg_open(const char *path)
+{
+    char *target = malloc(strlen(path) + 8);
     char *argv[3];
     pid_t pid;
+    pthread_t waiter;
     int rc;
-    if (strncmp(pidl, "//", 2) == 0) {
+    if (strncmp(path, "//", 2) == 0) {
         strcpy(target, "smb:");
-        strcat(target, pidl);
+        strcat(target, path);
     } else
-        strcpy(target, pidl);
+        strcpy(target, path);
     argv[0] = "xdg-open";
     argv[1] = target;
     argv[2] = NULL;
     rc = posix_spawnp(&pid, "xdg-open", NULL, NULL, argv, environ);
     free(target);
-    return rc == 0 ? S_OK : E_FAIL;
+    if (rc == 0 && pthread_create(&waiter, NULL, reap, (void *)(intptr_t)pid) == 0)
+        pthread_detach(waiter);
+    return rc;
+}
+
+int SHOpenFolderAndSelectItems(const char *pidl, unsigned int count, void **items, int flags)
+{
+    return xdg_open(pidl) == 0 ? S_OK : E_FAIL;
+}
+
+/* Above 32 once xdg-open runs, as on Windows; else 2, the file-not-found error. */
+intptr_t ShellExecuteW(void *hwnd, const uint16_t *verb, const uint16_t *file, const uint16_t *params,
+                       const uint16_t *dir, int show)
+{
+    char *path = ILCreateFromPathW(file);
+    int rc = xdg_open(path);
+    free(path);
+    return rc == 0 ? 33 : 2;
 }

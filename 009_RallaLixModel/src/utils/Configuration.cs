@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.DirectoryServices.AccountManagement;
 using System.Drawing;
@@ -63,6 +64,7 @@ namespace RallaLix.Model.utils
         private string applicationData;
 
         private const string VAL_LAST_CHECKED_VERSION = "LAST_CHECKED_VERSION";
+        private const int SW_SHOWNORMAL = 1;
 
         #endregion
 
@@ -266,7 +268,7 @@ namespace RallaLix.Model.utils
         public static void ShowLogFile()
         {
             string message;
-            StartProcess(new ProcessStartInfo(logFile) { UseShellExecute = true }, out message);
+            StartIExplorer(logFile, out message);
         }
 
         /// <summary>
@@ -327,11 +329,18 @@ namespace RallaLix.Model.utils
         }
 
         /// <summary>
-        /// Opens an address in the user's browser.
+        /// Opens an address in the user's browser, or a document in its program, through the shell.
         /// </summary>
         public static bool StartIExplorer(string url, out string message)
         {
-            return StartProcess(new ProcessStartInfo(url) { UseShellExecute = true }, out message);
+            // ShellExecute returns a value above 32 on success, else the error.
+            int result = ShellExecute(IntPtr.Zero, null, url, null, null, SW_SHOWNORMAL).ToInt32();
+            message = result > 32 ? string.Empty : new Win32Exception(result).Message;
+            if (result <= 32)
+            {
+                ToConsole("Configuration.StartIExplorer {0}, Error: {1}", url, message);
+            }
+            return result > 32;
         }
 
         public static bool IsPinged(string ip)
@@ -467,6 +476,9 @@ namespace RallaLix.Model.utils
 
         [DllImport("shell32.dll")]
         private static extern int SHGetKnownFolderPath([MarshalAs(UnmanagedType.LPStruct)] Guid id, uint flags, IntPtr token, out IntPtr path);
+
+        [DllImport("shell32.dll", EntryPoint = "ShellExecuteW", CharSet = CharSet.Unicode)]
+        private static extern IntPtr ShellExecute(IntPtr hwnd, string verb, string file, string parameters, string directory, int showCmd);
 
         [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
         private static extern uint ExtractIconEx(string file, int index, IntPtr[] large, IntPtr[] small, uint count);

@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 
 namespace RallaLix.Model.utils
@@ -5,7 +6,8 @@ namespace RallaLix.Model.utils
     /// <summary>
     /// A lock over one long activity. Locking raises OnStart, then OnTick every half second with a
     /// blink flag that alternates; unlocking stops the ticks and raises OnStop. Check blocks while
-    /// locked.
+    /// locked. Whichever thread locks or unlocks, the events run on the thread that made the locker:
+    /// the UI thread, whose handlers set the tray icon.
     /// </summary>
     public class Locker
     {
@@ -18,9 +20,16 @@ namespace RallaLix.Model.utils
         private const int TickInterval = 500;
 
         private readonly ManualResetEvent unlocked = new ManualResetEvent(true);
+        private readonly System.Windows.Forms.Control owner = new System.Windows.Forms.Control();
         private Timer timer;
         private bool isLocked;
         private bool blink;
+
+        public Locker()
+        {
+            // Its window belongs to this thread, which runs what is posted to it.
+            owner.CreateControl();
+        }
 
         public bool IsLocked
         {
@@ -35,7 +44,7 @@ namespace RallaLix.Model.utils
                     if (value)
                     {
                         unlocked.Reset();
-                        timer = new Timer(OnTimer, null, TickInterval, TickInterval);
+                        timer = new Timer(state => owner.BeginInvoke(new Action(OnTimer)), null, TickInterval, TickInterval);
                     }
                     else
                     {
@@ -45,7 +54,7 @@ namespace RallaLix.Model.utils
                 }
                 Tick handler = value ? OnStart : OnStop;
                 if (handler != null)
-                    handler(null);
+                    owner.BeginInvoke(handler, new object[] { null });
             }
         }
 
@@ -54,7 +63,7 @@ namespace RallaLix.Model.utils
             unlocked.WaitOne();
         }
 
-        private void OnTimer(object state)
+        private void OnTimer()
         {
             Tick handler = OnTick;
             blink = !blink;

@@ -523,21 +523,10 @@ namespace RallaLix.UI
         private void ProcessLocalNotification(object message)
         {
             DeleteNetworkMemberNotification local = message as DeleteNetworkMemberNotification;
-            if (message is LocalDeleteNetworkNotification)
-            {
-                long network = ((LocalDeleteNetworkNotification)message).network.Value;
-                service.deleteNetwork(network);
-                PostNetworkRemoved(network.ToString());
-            }
-            else if (message is LocalAcceptNetworkNotification)
+            if (message is LocalAcceptNetworkNotification)
             {
                 service.acceptNetworkInvite(local.network.Value, local.username);
                 PostNetwork(service.getNetwork(local.network.Value));
-            }
-            else if (message is LocalDeclineNetworkNotification)
-            {
-                service.declineNetworkInvite(local.network.Value, local.username);
-                PostNetworkRemoved(local.network.ToString());
             }
             else if (message is LocalInviteMemberNotification)
             {
