@@ -22,8 +22,6 @@ namespace Backend
         public string Username;
         // 1 joined, 0 invited.
         public int Status;
-        // How the member was invited: 0 by user id, 1 by e-mail.
-        public int InviteKind;
     }
 
     public class NetworkRecord

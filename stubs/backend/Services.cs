@@ -29,18 +29,11 @@ namespace Backend
                     return store.GetNetworks((string)a[0]).Cast<object>().ToArray();
                 case "getNetwork":
                     return store.GetNetwork((long)a[0]);
-                case "inviteNetworkMember":
-                    return store.InviteNetworkMember((long)a[0], (string)a[1]);
-                case "inviteNetworkMemberByEmail":
-                    return store.InviteNetworkMemberByEmail((long)a[0], (string)a[1]);
                 case "acceptNetworkInvite":
                     store.AcceptNetworkInvite((long)a[0], (string)a[1]);
                     return null;
                 case "leaveNetwork":
                     store.LeaveNetwork((long)a[0], (string)a[1]);
-                    return null;
-                case "deleteNetworkMember":
-                    store.DeleteNetworkMember((long)a[0], (string)a[1]);
                     return null;
                 case "getNotificationsFlatten":
                     return store.TakeNotifications((string)a[0]).Select(x => (object)new NotificationFlatten

@@ -77,19 +77,19 @@ namespace Backend
             return m;
         }
 
-        private Contact ToContact(UserRecord u, int inviteKind)
+        private Contact ToContact(UserRecord u)
         {
             return new Contact
             {
                 id = u.Id, username = u.Username, fname = u.Fname, lname = u.Lname, email = u.Email,
-                alias = u.Alias, type = 0, userStatus = inviteKind
+                alias = u.Alias, type = 0, userStatus = 0
             };
         }
 
         private Member ToMember(MemberRecord m)
         {
             UserRecord u = FindUser(m.Username);
-            Contact c = u != null ? ToContact(u, m.InviteKind) : new Contact { username = m.Username, type = 0, userStatus = m.InviteKind };
+            Contact c = u != null ? ToContact(u) : new Contact { username = m.Username, type = 0, userStatus = 0 };
             return new Member { contact = c, status = m.Status };
         }
 
@@ -181,7 +181,7 @@ namespace Backend
         {
             lock (sync)
             {
-                return ToContact(GetUser(username), 0);
+                return ToContact(GetUser(username));
             }
         }
 
@@ -216,20 +216,20 @@ namespace Backend
                     throw new ServiceException("the network name is empty");
                 }
                 var n = new NetworkRecord { Id = ++data.LastNetworkId, Name = name, Owner = u.Username };
-                n.Members.Add(new MemberRecord { Username = u.Username, Status = 1, InviteKind = 0 });
+                n.Members.Add(new MemberRecord { Username = u.Username, Status = 1 });
                 data.Networks.Add(n);
                 Save();
                 return n.Id;
             }
         }
 
-        private MemberRecord Invite(NetworkRecord n, UserRecord u, int kind)
+        private MemberRecord Invite(NetworkRecord n, UserRecord u)
         {
             if (FindMember(n, u.Username) != null)
             {
                 throw new ServiceException(u.Username + " is already a member of network " + n.Id);
             }
-            var m = new MemberRecord { Username = u.Username, Status = 0, InviteKind = kind };
+            var m = new MemberRecord { Username = u.Username, Status = 0 };
             n.Members.Add(m);
             Notify(u.Username, NotificationType.InviteNetwork, n.Id, null);
             NotifyMembers(n, NotificationType.AddNetworkMember, u.Username, u.Username);
@@ -241,23 +241,7 @@ namespace Backend
             lock (sync)
             {
                 NetworkRecord n = GetNetworkRecord(netId);
-                MemberRecord m = Invite(n, GetUser(username), 0);
-                Save();
-                return ToMember(m);
-            }
-        }
-
-        public Member InviteNetworkMemberByEmail(long netId, string email)
-        {
-            lock (sync)
-            {
-                NetworkRecord n = GetNetworkRecord(netId);
-                UserRecord u = string.IsNullOrEmpty(email) ? null : data.Users.FirstOrDefault(x => Names.Equals(x.Email, email));
-                if (u == null)
-                {
-                    throw new ServiceException("no user has the e-mail address " + email);
-                }
-                MemberRecord m = Invite(n, u, 1);
+                MemberRecord m = Invite(n, GetUser(username));
                 Save();
                 return ToMember(m);
             }
@@ -291,22 +275,6 @@ namespace Backend
                 }
                 n.Members.Remove(m);
                 NotifyMembers(n, NotificationType.DeleteNetworkMember, m.Username);
-                Save();
-            }
-        }
-
-        public void DeleteNetworkMember(long netId, string username)
-        {
-            lock (sync)
-            {
-                NetworkRecord n = GetNetworkRecord(netId);
-                MemberRecord m = GetMember(n, username);
-                if (Names.Equals(n.Owner, m.Username))
-                {
-                    throw new ServiceException("the owner cannot be removed from network " + n.Id);
-                }
-                NotifyMembers(n, NotificationType.DeleteNetworkMember, m.Username);
-                n.Members.Remove(m);
                 Save();
             }
         }
@@ -389,7 +357,7 @@ namespace Backend
                     sb.AppendFormat("  {0} '{1}' owner={2}\n", n.Id, n.Name, n.Owner);
                     foreach (MemberRecord m in n.Members)
                     {
-                        sb.AppendFormat("    {0} {1} (by {2})\n", m.Username, m.Status == 1 ? "joined" : "invited", m.InviteKind == 1 ? "e-mail" : "user id");
+                        sb.AppendFormat("    {0} {1}\n", m.Username, m.Status == 1 ? "joined" : "invited");
                     }
                 }
                 sb.AppendLine("notifications:");

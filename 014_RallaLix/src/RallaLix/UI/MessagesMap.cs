@@ -528,27 +528,11 @@ namespace RallaLix.UI
                 service.acceptNetworkInvite(local.network.Value, local.username);
                 PostNetwork(service.getNetwork(local.network.Value));
             }
-            else if (message is LocalInviteMemberNotification)
-            {
-                PostMember(service.inviteNetworkMember(local.network.Value, local.username), local.network.ToString());
-            }
-            else if (message is LocalInviteMemberByEmailNotification)
-            {
-                PostMember(service.inviteNetworkMemberByEmail(local.network.Value, local.username), local.network.ToString());
-            }
             else if (message is LocalDeleteMemberNotification)
             {
-                // Without a member it is the user leaving the network.
-                if (StringUtils.IsEmpty(local.member))
-                {
-                    service.leaveNetwork(local.network.Value, local.username);
-                    PostNetworkRemoved(local.network.ToString());
-                }
-                else
-                {
-                    service.deleteNetworkMember(local.network.Value, local.member);
-                    PostMemberRemoved(local.member, local.network.ToString());
-                }
+                // The user leaving the network.
+                service.leaveNetwork(local.network.Value, local.username);
+                PostNetworkRemoved(local.network.ToString());
             }
         }
 
