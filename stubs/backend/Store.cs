@@ -223,27 +223,20 @@ namespace Backend
             }
         }
 
-        private MemberRecord Invite(NetworkRecord n, UserRecord u)
-        {
-            if (FindMember(n, u.Username) != null)
-            {
-                throw new ServiceException(u.Username + " is already a member of network " + n.Id);
-            }
-            var m = new MemberRecord { Username = u.Username, Status = 0 };
-            n.Members.Add(m);
-            Notify(u.Username, NotificationType.InviteNetwork, n.Id, null);
-            NotifyMembers(n, NotificationType.AddNetworkMember, u.Username, u.Username);
-            return m;
-        }
-
-        public Member InviteNetworkMember(long netId, string username)
+        public void InviteNetworkMember(long netId, string username)
         {
             lock (sync)
             {
                 NetworkRecord n = GetNetworkRecord(netId);
-                MemberRecord m = Invite(n, GetUser(username));
+                UserRecord u = GetUser(username);
+                if (FindMember(n, u.Username) != null)
+                {
+                    throw new ServiceException(u.Username + " is already a member of network " + n.Id);
+                }
+                n.Members.Add(new MemberRecord { Username = u.Username, Status = 0 });
+                Notify(u.Username, NotificationType.InviteNetwork, n.Id, null);
+                NotifyMembers(n, NotificationType.AddNetworkMember, u.Username, u.Username);
                 Save();
-                return ToMember(m);
             }
         }
 
