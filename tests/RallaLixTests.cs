@@ -467,8 +467,9 @@ public class RallaLixTests
 }
 
 /// <summary>
-/// The program started as the README starts it, with a home and temp folder of its own (its
-/// options, database, single-instance lock and IPC socket live there), on the tests' display.
+/// The program started as the README starts it, with a home, temp folder and registry of its own
+/// (its options, database, single-instance lock, IPC socket and Install_Dir live there), on the
+/// tests' display.
 /// </summary>
 public class RallaLixStartTests
 {
@@ -479,6 +480,7 @@ public class RallaLixStartTests
         var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = RallaLixApp.Bin };
         info.EnvironmentVariables["HOME"] = Path.Combine(root, "home");
         info.EnvironmentVariables["TMPDIR"] = Path.Combine(root, "tmp");
+        info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "registry");
         return Process.Start(info);
     }
 
@@ -499,7 +501,8 @@ public class RallaLixStartTests
         // Its database comes from the install folder, as after LeafRegasm's inituserenv.
         Directory.CreateDirectory(Path.Combine(root, "Remote"));
         Run("ln", string.Format("-s \"{0}\" \"{1}\"", RallaLixApp.Bin, Path.Combine(root, "Remote", "bin"))).WaitForExit();
-        Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\ZENTAVEL\DalvaVia Remote", "Install_Dir", root);
+        // Set as the README sets it: Mono writes a process's registry by the time it ends.
+        Run("csharp", "-e \"Microsoft.Win32.Registry.SetValue(@\\\"HKEY_LOCAL_MACHINE\\SOFTWARE\\ZENTAVEL\\DalvaVia Remote\\\", \\\"Install_Dir\\\", \\\"" + root + "\\\");\"").WaitForExit();
 
         Process first = Run("mono", "RallaLix.exe");
         try
