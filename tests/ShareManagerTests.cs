@@ -129,6 +129,9 @@ public class ShareManagerTests : IDisposable
 
         bob.Chat("Привет, ünïcødé");
         Until(() => alice.Events().Contains("ChatMessage bob Привет, ünïcødé"));
+        // The protocol's own separators within a message reach the peer as typed.
+        bob.Chat("a|b costs $5");
+        Until(() => alice.Events().Contains("ChatMessage bob a|b costs $5"));
     }
 
     [Fact]

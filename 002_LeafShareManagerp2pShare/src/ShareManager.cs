@@ -759,7 +759,7 @@ namespace LeafShareManager.p2p.Share
     private string GetRequestChat(string NetId, string message, int ver)
     {
       return string.Format("MESSAGE|network={0}|userId={1}{2}|BODY${3}\r\n", 
-        NetId, GetUserName(ver), GetMultiSessionProtocolApdx(ver), message);
+        NetId, GetUserName(ver), GetMultiSessionProtocolApdx(ver), (message ?? string.Empty).Replace("\r\n", "\n"));
     }
 
     private string GetTestedConnectionSymbol()
@@ -1617,7 +1617,7 @@ namespace LeafShareManager.p2p.Share
       {
         string[] array = dataArray[i].Split('$');
         if (array[0] == "BODY") 
-          return array[1];
+          return string.Join("|", dataArray, i, dataArray.Length - i).Substring("BODY$".Length);
       }
 
       return string.Empty;
