@@ -71,6 +71,7 @@ namespace RallaLix.Model.FW
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
 
