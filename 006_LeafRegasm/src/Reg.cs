@@ -625,12 +625,13 @@ namespace LeafRegasm
             if (!StringUtils.IsEmpty(assemblyPath))
             {
                 FileInfo fInfo = new FileInfo(assemblyPath);
-                // The file is resolved by assembly name, which is its file name without extension,
-                // and the loaded location replaces the given path in the arguments.
+                // An existing file is used by its full path. Otherwise the file is resolved by
+                // assembly name, which is its file name without extension, and the loaded location
+                // replaces the given path in the arguments.
                 // LoadWithPartialName returns null when nothing matches, and the next line then
                 // throws.
-                Assembly assembly = Assembly.LoadWithPartialName(fInfo.Name.Replace(fInfo.Extension, ""));
-                param = param.Replace(assemblyPath, assembly.Location);
+                String assemblyLocation = fInfo.Exists ? fInfo.FullName : Assembly.LoadWithPartialName(fInfo.Name.Replace(fInfo.Extension, "")).Location;
+                param = param.Replace(assemblyPath, assemblyLocation);
             }
 
             ProcessStartInfo info = new ProcessStartInfo(path, param);
