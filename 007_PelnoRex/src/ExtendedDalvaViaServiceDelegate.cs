@@ -161,9 +161,11 @@ namespace PelnoRex
             get { return this.activeXCallbackObject; }
             set
             {
+                object previous;
                 lock (ExtendedDalvaViaServiceDelegate.eventLock)
                 {
-                    if (value == null)
+                    previous = this.activeXCallbackObject;
+                    if (!object.ReferenceEquals(value, previous))
                     {
                         try
                         {
@@ -178,7 +180,8 @@ namespace PelnoRex
 
                 if (this.activeXCallbackObject != null)
                 {
-                    this.AddEventHandler(new DalvaViaServiceDelegate(TriggerScriptCallback), EventCondition.FireToNoSubscriber);
+                    if (previous == null)
+                        this.AddEventHandler(new DalvaViaServiceDelegate(TriggerScriptCallback), EventCondition.FireToNoSubscriber);
                 }
                 else
                 {
