@@ -46,12 +46,11 @@ namespace Leaf.Controls
 
         #region Destructor
         /// <summary>
-        /// The finalizer calls Dispose with no guard, so it runs again even if the form was already
-        /// disposed.
+        /// The finalizer passes false, so managed members are not touched on the finalizer thread.
         /// </summary>
         ~DevicesForm()
         {
-            this.Dispose();
+            this.Dispose(false);
         }
         #endregion
 
@@ -74,16 +73,24 @@ namespace Leaf.Controls
         #region Overrides
 
         /// <summary>
-        /// Close is always cancelled and the form is hidden instead, so the instance and its device
+        /// A user close is cancelled and the form is hidden instead, so the instance and its device
         /// list survive. Cancel is set before base.OnClosing, so Closing subscribers see it already
         /// cancelled.
         /// </summary>
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            e.Cancel = true;
+            System.Windows.Forms.FormClosingEventArgs closingArgs = e as System.Windows.Forms.FormClosingEventArgs;
+            bool hideOnly = closingArgs == null || closingArgs.CloseReason == System.Windows.Forms.CloseReason.UserClosing;
+            if (hideOnly)
+            {
+                e.Cancel = true;
+            }
             base.OnClosing(e);
 
-            this.Hide();
+            if (hideOnly)
+            {
+                this.Hide();
+            }
         }
 
         /// <summary>
