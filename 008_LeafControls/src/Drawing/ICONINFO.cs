@@ -8,7 +8,7 @@ namespace Leaf.Controls.Drawing
     /// The field order must match the Win32 ICONINFO structure, since it is laid out sequentially
     /// for interop.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    [StructLayout(LayoutKind.Sequential)]
     public struct ICONINFO
     {
         public bool fIcon;           // Specifies whether this structure defines an icon or a cursor
