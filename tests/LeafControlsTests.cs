@@ -73,6 +73,15 @@ public class LeafControlsTests
             var result = (DialogResultExt<object>)new SafetyWindowShower<ProgressForm>().Show(null, TypeIcon.Running,
                 "Title", "Working", new TaskDelegate(p => { Thread.Sleep(200); return "done " + p; }), "job");
             Assert.Equal("done job", result.ExtendedResult);
+
+            // A task that throws still closes the dialog, with no result; the timer only ends a hang.
+            var watchdog = new System.Windows.Forms.Timer { Interval = 10000 };
+            watchdog.Tick += (s, e) => { watchdog.Stop(); Application.OpenForms.OfType<ProgressForm>().First().Close(); };
+            watchdog.Start();
+            result = (DialogResultExt<object>)new SafetyWindowShower<ProgressForm>().Show(null, TypeIcon.Running,
+                "Title", "Working", new TaskDelegate(p => { throw new IOException("lost"); }), "job");
+            Assert.True(watchdog.Enabled);
+            Assert.Null(result.ExtendedResult);
         });
     }
 

@@ -199,14 +199,22 @@ namespace Leaf.Controls
     }
 
     /// <summary>
-    /// Runs on the worker thread; Invoke moves the close onto the UI thread. If the task throws or
-    /// the form is already gone, the exception is swallowed and ShowResult does not run.
+    /// Runs on the worker thread; Invoke moves the close onto the UI thread. If the task throws,
+    /// the dialog still closes with a null result. If the form is already gone, nothing is shown.
     /// </summary>
     private void Ready(IAsyncResult ar) {
+      object result = null;
       try {
 
         TaskDelegate rDelegate = (TaskDelegate)ar.AsyncState;
-        object result = rDelegate.EndInvoke(ar);
+        result = rDelegate.EndInvoke(ar);
+      }
+      catch (System.Threading.ThreadAbortException) {
+      }
+      catch {
+
+      }
+      try {
 
         this.Invoke(new ResultDelegate(this.ShowResult), new Object[] { result });
       }
