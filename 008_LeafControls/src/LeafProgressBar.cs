@@ -28,6 +28,7 @@ namespace Leaf.Controls
         private int _pbmStepIt = (0x400 + 3);
         private int _pbmSetBarColor = (0x400 + 9);
         private int _pbmSetBkColor = (0x2000 + 1);
+        private int _pbmSetMarquee = (0x400 + 10);
         // Progress bar Style property flags 
         private int _pbsSmooth = 0x01;
         private int _pbsVertical = 0x04;
@@ -204,6 +205,10 @@ namespace Leaf.Controls
             SetPos(_pos);
             SetStep(_step);
             SetColors(ForeColor, BackColor);
+            if (_marquee)
+            {
+                SendMessage(Handle, _pbmSetMarquee, 1, 0);
+            }
 
         }
 
