@@ -112,9 +112,9 @@ namespace Leaf.Controls.NotifyFrame
 
   protected void bar_MouseLeave(object sender, EventArgs e)
   {
-   // Leaving a child bar deactivates the label only when the cursor is outside Bounds as well.
+   // Leaving a child bar deactivates the label only when the cursor is outside the client area as well.
    Point ctl = this.PointToClient(Cursor.Position);
-   if (!this.Bounds.Contains(ctl))
+   if (!this.ClientRectangle.Contains(ctl))
     OnDeactivate(this, e);
   }
 
@@ -124,11 +124,11 @@ namespace Leaf.Controls.NotifyFrame
 
   protected void mouseValidator_Tick(object sender, EventArgs e)
   {
-   // Every 800 ms this deactivates the label when the cursor is outside Bounds, even if no leave
+   // Every 800 ms this deactivates the label when the cursor is outside the client area, even if no leave
    // event came.
    Point ctl = this.PointToClient(Cursor.Position);
 
-   if (!this.Bounds.Contains(ctl))
+   if (!this.ClientRectangle.Contains(ctl))
     OnDeactivate(this, e);
   }
 
