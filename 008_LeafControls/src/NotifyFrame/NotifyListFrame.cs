@@ -96,6 +96,10 @@ namespace Leaf.Controls.NotifyFrame
                         {
                             notifyitem = new NotifyItem(toolBarButtons, activeImg, inActiveImg);
                         }
+                        else
+                        {
+                            return false;
+                        }
 
                         if (items.Enqueue(marker, notifyitem))
                         {
