@@ -25,7 +25,7 @@ namespace Leaf.Controls.NotifyFrame
 
   ~ProxyNotifyButton()
   {
-   Dispose();
+   Dispose(false);
   }
   
   public event EventHandler Click;
@@ -42,8 +42,14 @@ namespace Leaf.Controls.NotifyFrame
   /// </summary>
   public void Dispose()
   {
+   Dispose(true);
+   GC.SuppressFinalize(this);
+  }
+
+  private void Dispose(bool disposing)
+  {
    Name = null;
-   if (Image != null)
+   if (disposing && Image != null)
     Image.Dispose();
    ToolTip = null;
    Click = null;
