@@ -23,10 +23,14 @@ namespace Leaf.Controls
     }
 
     ~TextProgressBar() {
-      this.Dispose();
+      this.Dispose(false);
     }
 
     protected override void Dispose( bool disposing ) {
+      if (disposing && this.flashTimer != null) {
+        this.flashTimer.Stop();
+        this.flashTimer.Dispose();
+      }
       base.Dispose( disposing );
     }
 
