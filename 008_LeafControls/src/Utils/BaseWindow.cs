@@ -21,7 +21,7 @@ namespace Leaf.Controls.Utils
 		
         ~BaseWindow()
 		{
-			Dispose();
+			Dispose(false);
 		}
 
         protected override void Dispose(bool disposing)
