@@ -83,6 +83,8 @@ namespace Leaf.Controls.Utils
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && flashTimer != null)
+                flashTimer.Dispose();
             base.Dispose(disposing);
         }
 
