@@ -32,6 +32,10 @@ namespace Leaf.Controls.Utils
             {
                 this.LinkArea = new LinkArea(index, ERROR.Length);
             }
+            else
+            {
+                this.LinkArea = new LinkArea(0,0);
+            }
         }
     }
 }
