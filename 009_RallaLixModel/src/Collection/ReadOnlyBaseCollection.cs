@@ -61,13 +61,13 @@ namespace RallaLix.Model.Collection
 
         protected virtual void Insert(int index, T obj)
         {
-            // Reading this[index] first means index must point at an existing item: inserting at
-            // Count throws here even though List.Insert would accept it.
-            T oldObj = this[index];
+            // Reading this[index] first only when index points at an existing item; inserting at
+            // Count appends, as List.Insert does.
+            T oldObj = index < _Items.Count ? this[index] : default(T);
             _Items.Insert(index, obj);
             if (collcontainer_ != null) {
                 // OldElement is the item that held this index before the insert; it now sits at
-                // index + 1.
+                // index + 1. When appending there is none and OldElement is the default value.
                 ElementInserted<T> ea = new ElementInserted<T>();
                 ea.ChangedObject = obj;
                 ea.OldElement = oldObj;
