@@ -11,7 +11,7 @@ namespace Microsoft.Win32.TaskScheduler.V1Interop
         public ushort DaysInterval;
     }
 
-    [SuppressUnmanagedCodeSecurity, Guid("148BD528-A2AB-11CE-B11F-00AA00530503"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, SuppressUnmanagedCodeSecurity, Guid("148BD528-A2AB-11CE-B11F-00AA00530503"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IEnumWorkItems
     {
         /// <summary>
