@@ -363,8 +363,8 @@ namespace Leaf.Controls
             if (m.Msg == 124)
             {
                 STYLESTRUCT s = (STYLESTRUCT)Marshal.PtrToStructure(m.LParam, typeof(STYLESTRUCT));
-                s.styleOld |= 0x08000008L;
-                s.styleNew |= 0x08000008L;
+                s.styleOld |= 0x08000008;
+                s.styleNew |= 0x08000008;
                 Marshal.StructureToPtr(s, m.LParam, false);
             }
 

@@ -183,9 +183,9 @@ namespace RallaLix.Model.utils
 
 	public struct STYLESTRUCT
 	{
-		public long styleOld;
+		public int styleOld;
 
-		public long styleNew;
+		public int styleNew;
 	}
 
 	public enum SUPPORTS_BINDING_INTERFACE_FLAGS
