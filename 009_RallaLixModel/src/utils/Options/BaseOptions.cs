@@ -51,10 +51,10 @@ namespace RallaLix.Model.utils.Options
         }
 
         /// <summary>
-        /// Clone writes into the existing parts, which this constructor never creates, so they must
-        /// already exist.
+        /// Clone writes into the existing parts, so this constructor creates them first.
         /// </summary>
         public BaseOptions(BaseOptions opt)
+            : this()
         {
             Clone(opt);
         }
