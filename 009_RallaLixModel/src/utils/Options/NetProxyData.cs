@@ -79,6 +79,7 @@ namespace RallaLix.Model.utils.Options
             // Copies through the public setters, so change notifications fire for each copied
             // value.
             this.Clone(data);
+            this.Initialize();
         }
         #endregion
 
@@ -265,6 +266,8 @@ namespace RallaLix.Model.utils.Options
                     string[] arr = ((string)url).Split(new char[] { ';' });
                     foreach (string item in arr)
                     {
+                        if (item.IndexOf(':') == -1)
+                            continue;
                         // The Http test "http=" also matches inside "https=", so with
                         // "https=a:1;http=b:2" an Http request returns the https entry with its
                         // "https=" only partly stripped. Order of entries in the string therefore
