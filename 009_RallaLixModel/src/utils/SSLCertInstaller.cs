@@ -224,7 +224,7 @@ namespace RallaLix.Model.utils
         }
 
         /// <summary>
-        /// Grants authenticated users access to the private keys of the
+        /// Grants the current Windows user read access to the private keys of the
         /// certificate of the specified common name.
         /// </summary>
         /// <param name="CN">Common Name of the cert to grant access to</param>
@@ -257,15 +257,13 @@ namespace RallaLix.Model.utils
                 // get the AccessControl object for the file
                 FileSecurity ac = keyfile.GetAccessControl();
                 // We add a object detailing the access rules for 
-                // authenticated users.
+                // the current Windows user.
                 ac.AddAccessRule(
                         new FileSystemAccessRule(
-                                new SecurityIdentifier(
-                                        WellKnownSidType.AuthenticatedUserSid,
-                                        null),
-                                FileSystemRights.FullControl, AccessControlType.Allow));
+                                WindowsIdentity.GetCurrent().User,
+                                FileSystemRights.Read, AccessControlType.Allow));
 
-                // Authenticated Users get FullControl on the key file. AddAccessRule merges this
+                // The current user gets Read on the key file. AddAccessRule merges this
                 // rule into the existing ACL rather than replacing it.
                 keyfile.SetAccessControl(ac);
             }
