@@ -91,12 +91,7 @@ namespace RallaLix.Model.utils
 		public static void XmlSerialize<T,T2>(Stream fs, T data, Type[] wellknown) where T: new() where T2 : IDataContractSurrogate, new()
 		{
 			DataContractSerializer dcSerializer = CreateXmlSerializer<T2>(data.GetType(), wellknown);
-			try
-			{
-				dcSerializer.WriteObject(fs, data);
-			}
-			catch
-			{}
+			dcSerializer.WriteObject(fs, data);
 		}
 		/// <summary>
 		/// The method provides to read out class data from the stream
@@ -126,12 +121,7 @@ namespace RallaLix.Model.utils
 		public static void JsonSerialize<T, T2>(Stream fs, T data, Type[] wellknown) where T: new() where T2 : IDataContractSurrogate, new()
 		{
 			DataContractJsonSerializer dcSerializer = CreateJsonSerializer<T2>(data.GetType(), wellknown);
-			try
-			{
-				dcSerializer.WriteObject(fs, data);
-			}
-			catch
-			{}
+			dcSerializer.WriteObject(fs, data);
 		}
 		/// <summary>
 		/// The method provides to read out class data from the stream
