@@ -25,6 +25,7 @@ namespace RallaLix.Model.utils
 		//это я добавил , чтобы знать когда продолжать работу , и когда заккрывать прогу, после того как отработает abort
 		private bool exit = false;
 		private string propertyName_ = String.Empty;
+		private bool disposed_ = false;
 
 		/// <summary>
 		/// запуск потока methodTread без возможности установить свойства в контейнере
@@ -131,6 +132,8 @@ namespace RallaLix.Model.utils
 		public void DelayedAbort(bool exit)
 		{
 			this.exit = exit;
+			if (disposed_)
+				return;
 			timer_.Stop();
 			//прежде чем грохнуть, ждём 60 секунд
 			if (timer_.Interval > 1000)
@@ -219,6 +222,7 @@ namespace RallaLix.Model.utils
 			//Обработчик событий отключается
 			timer_.Elapsed -= new ElapsedEventHandler(timer_Elapsed);
 			timer_.Dispose();
+			disposed_ = true;
 			threadAbortedState = ThreadAbortState.None;
 			treadcontainer_ = null;
 		}
