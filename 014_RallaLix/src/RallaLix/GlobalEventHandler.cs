@@ -36,6 +36,7 @@ namespace RallaLix
             if (m.Msg == 0x201) // WM_LBUTTONDOWN
             {
                 Point l_mousePosition = Control.MousePosition;
+                this.isdraged = true;
                 if (DragStart != null)
                 {
                     RallaLix.Model.utils.MouseEventArgsExt args = new RallaLix.Model.utils.MouseEventArgsExt(MouseButtons.None, 0,
