@@ -111,7 +111,10 @@ namespace RallaLix.LeafService
         {
             try
             {
-                return this.urlsStore[string.Format("open:{0}", StringUtils.PrepareURL(string.Format("{0}\\{1}", devIP, path)))];
+                lock (this.urlsStore)
+                {
+                    return this.urlsStore[string.Format("open:{0}", StringUtils.PrepareURL(string.Format("{0}\\{1}", devIP, path)))];
+                }
             }
             catch (Exception ex)
             {
@@ -137,9 +140,16 @@ namespace RallaLix.LeafService
                     {
                         string url = StringUtils.PrepareURL(string.Format("{0}\\{1}", contact.IP, path));
 
-                        if (this.urlsStore.ContainsKey(string.Format("{0}:{1}", mapping ? "map" : "unmap", url)))
+                        OpenState state;
+                        bool stored;
+                        lock (this.urlsStore)
                         {
-                            return this.urlsStore[string.Format("{0}:{1}", mapping ? "map" : "unmap", url)];
+                            stored = this.urlsStore.TryGetValue(string.Format("{0}:{1}", mapping ? "map" : "unmap", url), out state);
+                        }
+
+                        if (stored)
+                        {
+                            return state;
                         }
                         else
                         {
@@ -738,7 +748,7 @@ namespace RallaLix.LeafService
                                 sbjs.Append("\"" + contact.UserID + "\"");
                                 sbjs.Append(",");
                                 sbjs.Append("devName:");
-                                sbjs.Append("\"" + contact.GetFriendlyName() + "\"");
+                                sbjs.Append("\"" + EscapeJsString(contact.GetFriendlyName()) + "\"");
                                 sbjs.Append("}");
                                 sbjs.Append(",");
                             }
@@ -924,6 +934,29 @@ namespace RallaLix.LeafService
 
         #endregion
 
+        private static string EscapeJsString(string value)
+        {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+
+            StringBuilder sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (c == '"' || c == '\\' || c == '\'' || c == '<' || c == '>' || c == '&' || c < 0x20 || c == '\u2028' || c == '\u2029')
+                {
+                    sb.AppendFormat("\\u{0:x4}", (int)c);
+                }
+                else
+                {
+                    sb.Append(c);
+                }
+            }
+
+            return sb.ToString();
+        }
+
         private bool IsMainFormReady()
         {
             try
@@ -949,7 +982,7 @@ namespace RallaLix.LeafService
 
             if (!StringUtils.IsEmpty(url))
             {
-                urlsStore[string.Format("open:{0}", url)] = OpenState.OPENING;
+                lock (urlsStore) { urlsStore[string.Format("open:{0}", url)] = OpenState.OPENING; }
 
                 if (!Win32API.SHOpenFolderAndSelectItems(url, 0))
                 {
@@ -957,21 +990,21 @@ namespace RallaLix.LeafService
 
                     if (!Win32API.SHOpenFolderAndSelectItems(devIP, 0))
                     {
-                        urlsStore[string.Format("open:{0}", url)] = OpenState.NOT_OPEN;
+                        lock (urlsStore) { urlsStore[string.Format("open:{0}", url)] = OpenState.NOT_OPEN; }
                     }
                     else
                     {
-                        urlsStore[string.Format("open:{0}", url)] = OpenState.SUCCESSED;
+                        lock (urlsStore) { urlsStore[string.Format("open:{0}", url)] = OpenState.SUCCESSED; }
                     }
                 }
                 else
                 {
-                    urlsStore[string.Format("open:{0}", url)] = OpenState.SUCCESSED;
+                    lock (urlsStore) { urlsStore[string.Format("open:{0}", url)] = OpenState.SUCCESSED; }
                 }
             }
             else
             {
-                urlsStore[string.Format("open:{0}", url)] = OpenState.NOT_OPEN;
+                lock (urlsStore) { urlsStore[string.Format("open:{0}", url)] = OpenState.NOT_OPEN; }
             }
         }
 
@@ -980,7 +1013,7 @@ namespace RallaLix.LeafService
             string devIP        = ((List<string>)parameters)[0];
             string path         = ((List<string>)parameters)[1];
             string url          = StringUtils.PrepareURL(string.Format("{0}\\{1}", devIP, path));
-            this.urlsStore[string.Format("map:{0}", url)] = OpenState.OPENING;
+            lock (this.urlsStore) { this.urlsStore[string.Format("map:{0}", url)] = OpenState.OPENING; }
             string username     = string.Empty;
             string password     = string.Empty;
 
@@ -1015,11 +1048,11 @@ namespace RallaLix.LeafService
             }
             catch
             {
-                this.urlsStore[string.Format("map:{0}", url)] = OpenState.NOT_OPEN;
+                lock (this.urlsStore) { this.urlsStore[string.Format("map:{0}", url)] = OpenState.NOT_OPEN; }
                 return;
             }
             
-            this.urlsStore[string.Format("map:{0}", url)] = OpenState.SUCCESSED;
+            lock (this.urlsStore) { this.urlsStore[string.Format("map:{0}", url)] = OpenState.SUCCESSED; }
 
         }
 
@@ -1028,7 +1061,7 @@ namespace RallaLix.LeafService
             string devIP        = ((List<string>)parameters)[0];
             string path         = ((List<string>)parameters)[1];
             string url          = StringUtils.PrepareURL(string.Format("{0}\\{1}", devIP, path));
-            this.urlsStore[string.Format("unmap:{0}", url)] = OpenState.OPENING;
+            lock (this.urlsStore) { this.urlsStore[string.Format("unmap:{0}", url)] = OpenState.OPENING; }
 
             try
             {
@@ -1052,12 +1085,15 @@ namespace RallaLix.LeafService
             }
             catch
             {
-                this.urlsStore[string.Format("unmap:{0}", url)] = OpenState.NOT_OPEN;
+                lock (this.urlsStore) { this.urlsStore[string.Format("unmap:{0}", url)] = OpenState.NOT_OPEN; }
                 return;
             }
             
-            this.urlsStore[string.Format("map:{0}", url)] = OpenState.NOT_OPEN;
-            this.urlsStore[string.Format("unmap:{0}", url)] = OpenState.SUCCESSED;
+            lock (this.urlsStore)
+            {
+                this.urlsStore[string.Format("map:{0}", url)] = OpenState.NOT_OPEN;
+                this.urlsStore[string.Format("unmap:{0}", url)] = OpenState.SUCCESSED;
+            }
         }
 
         private bool IsMappedNetworkDrive(string url)
