@@ -386,16 +386,20 @@ namespace RallaLix
                 string errorMsg = "An application error occurred. Please contact the adminstrator " +
                     "with the following information:\n\n";
 
-                // Creating an event source needs administrative rights; without them this throws
-                // and the adapter reset and restart below are skipped.
-                if (!EventLog.SourceExists("ThreadException"))
+                // Creating an event source needs administrative rights; without them the log entry
+                // is skipped and the adapter reset and restart below still run.
+                try
                 {
-                    EventLog.CreateEventSource("ThreadException", "Application");
-                }
+                    if (!EventLog.SourceExists("ThreadException"))
+                    {
+                        EventLog.CreateEventSource("ThreadException", "Application");
+                    }
 
-                EventLog log = new EventLog();
-                log.Source = "ThreadException";
-                log.WriteEntry(errorMsg + ex.Message + "\n\nStack Trace:\n" + ex.StackTrace);
+                    EventLog log = new EventLog();
+                    log.Source = "ThreadException";
+                    log.WriteEntry(errorMsg + ex.Message + "\n\nStack Trace:\n" + ex.StackTrace);
+                }
+                catch { }
                 try
                 {
                     using (NetworkAdapterConfiguration macConfig = new NetworkAdapterConfiguration(Properties.Settings.Default.ADAPTER_ID))
@@ -424,14 +428,18 @@ namespace RallaLix
                 string errorMsg = "An application error occurred. Please contact the adminstrator " +
                     "with the following information:\n\n";
 
-                if (!EventLog.SourceExists("ThreadException"))
+                try
                 {
-                    EventLog.CreateEventSource("ThreadException", "Application");
-                }
+                    if (!EventLog.SourceExists("ThreadException"))
+                    {
+                        EventLog.CreateEventSource("ThreadException", "Application");
+                    }
 
-                EventLog log = new EventLog();
-                log.Source = "ThreadException";
-                log.WriteEntry(errorMsg + threadException.Message + "\n\nStack Trace:\n" + threadException.StackTrace);
+                    EventLog log = new EventLog();
+                    log.Source = "ThreadException";
+                    log.WriteEntry(errorMsg + threadException.Message + "\n\nStack Trace:\n" + threadException.StackTrace);
+                }
+                catch { }
                 try
                 {
                     using (NetworkAdapterConfiguration macConfig = new NetworkAdapterConfiguration(Properties.Settings.Default.ADAPTER_ID))
