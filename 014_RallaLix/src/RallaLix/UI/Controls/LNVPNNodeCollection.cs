@@ -737,12 +737,18 @@ namespace RallaLix.UI.Controls
             this.userId = userId;
         }
         /// <summary>
-        /// Only the flag is restored; userId stays empty and checkSumm stays 0, so a later counter
-        /// update would look up an empty user id in ReallyP2PConnMap.
+        /// The flag and, when present, the user id are restored; checkSumm stays 0.
         /// </summary>
         protected VirtualP2PConn(SerializationInfo info, StreamingContext context)
         {
             this.isVrtConn = info.GetBoolean("IsVirtualConn");
+            foreach (SerializationEntry entry in info)
+            {
+                if (entry.Name == "UserID")
+                {
+                    this.userId = info.GetString("UserID");
+                }
+            }
         }
 
         #region IVirtualP2PConn Members
@@ -885,6 +891,7 @@ namespace RallaLix.UI.Controls
             // Written as a string; GetBoolean in the deserializing constructor converts "True" or
             // "False" back.
             info.AddValue("IsVirtualConn", IsVirtualConn.ToString());
+            info.AddValue("UserID", userId);
         }
         #endregion
     }
