@@ -526,6 +526,7 @@ namespace RallaLix.UI.Controls
 
             foreach (XmlNode root in xConfigs)
             {
+                this.AutoConnect = Boolean.Parse(root.InnerText);
                 xConfigs = xml.GetElementsByTagName("ShareType");
 
                 foreach (XmlNode sharenode in xConfigs)
