@@ -48,21 +48,21 @@ public class AccountTests
 
     // ---- create account ----
 
-    static RegState Register(string user, string password)
+    static CreateAccHelper Register(string user, string password)
     {
         var helper = new CreateAccHelper();
         Open(helper);
         EnterAndNext(Field(helper, "dialog"), "nameTxt", user, "fNameTxt", "Dave", "lNameTxt", "Brown",
             "emailTxt", user + "@example.org", "pswdTxt", password, "rePswdTxt", password);
         RallaLixTests.WaitFor(() => helper.RegistrationState != RegState.None);
-        return helper.RegistrationState;
+        return helper;
     }
 
     [Fact]
     public void ANewAccountIsRegisteredAndSavedInTheProgramsDatabase()
     {
         string user = "dave" + Guid.NewGuid().ToString("N").Substring(0, 6);
-        Assert.Equal(RegState.Complete, Register(user, "secretD1"));
+        Assert.Equal(RegState.Complete, Register(user, "secretD1").RegistrationState);
 
         // The backend knows the user with the password, and RegistrationComplete saves it.
         using (var service = RallaLix.LeafService.CalmeTroervice.InitializeService(user, "secretD1"))
@@ -76,7 +76,7 @@ public class AccountTests
     [Fact]
     public void ATakenNameIsAServerError()
     {
-        Assert.Equal(RegState.ServerError, Register("alice", "otherPw1"));
+        Assert.Equal(RegState.ServerError, Register("alice", "otherPw1").RegistrationState);
         Assert.NotEqual("otherPw1", DBConnection.Instance.GetUsers()["alice"]);
     }
 
@@ -86,7 +86,12 @@ public class AccountTests
         RallaLixApp.StopBackend();
         try
         {
-            Assert.Equal(RegState.ConnectError, Register("erin", "secretE1"));
+            CreateAccHelper helper = Register("erin", "secretE1");
+            Assert.Equal(RegState.ConnectError, helper.RegistrationState);
+            // Cancel after the error hands the caller no account.
+            object dialog = Field(helper, "dialog");
+            dialog.GetType().GetMethod("ButtonClicked", Private).Invoke(dialog, new[] { Field(dialog, "btnCancel"), null });
+            Assert.Equal(System.Windows.Forms.DialogResult.Cancel, Field(helper, "result"));
         }
         finally
         {

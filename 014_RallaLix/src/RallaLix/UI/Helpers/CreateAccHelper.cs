@@ -104,7 +104,7 @@ namespace RallaLix.UI.Helpers
             }
 
             // set return state
-            if (regPage == RegistrationPage.Entry)
+            if (regPage == RegistrationPage.Entry || regState != RegState.Complete)
             {
                 result = DialogResult.Cancel;
             }
