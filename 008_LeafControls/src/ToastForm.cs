@@ -177,7 +177,7 @@ namespace Leaf.Controls
         }
         ~ToastForm()
         {
-            Dispose();
+            Dispose(false);
         }
 
         protected void Initialize()

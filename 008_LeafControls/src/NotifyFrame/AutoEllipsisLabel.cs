@@ -39,7 +39,7 @@ namespace Leaf.Controls.NotifyFrame
 
   ~AutoEllipsisLabel()
   {
-   this.Dispose();
+   this.Dispose(false);
   }
   
   public void AddBar(Control bar)

@@ -35,7 +35,7 @@ namespace Leaf.Controls.Utils
     ~SplashForm() {
 
       // Call Dispose to clean up resources.
-      this.Dispose();
+      this.Dispose(false);
 
     }
 

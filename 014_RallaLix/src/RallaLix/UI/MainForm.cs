@@ -112,10 +112,10 @@ namespace RallaLix.UI {
         }
 
 		/// <summary>
-		/// Finalizer passes true, so managed members are disposed here too.
+		/// Finalizer passes false, so managed members are not touched on the finalizer thread.
 		/// </summary>
 		~MainForm() {
-			Dispose(true);
+			Dispose(false);
 		}
 
 		protected override void Dispose(bool disposing) {

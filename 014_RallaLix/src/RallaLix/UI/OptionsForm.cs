@@ -84,7 +84,7 @@ namespace RallaLix.UI
 
 		~OptionsForm()
 		{
-			Dispose();
+			Dispose(false);
 		}
 
 		#endregion
