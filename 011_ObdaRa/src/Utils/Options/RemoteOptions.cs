@@ -83,13 +83,12 @@ namespace ObdaRa.Utils.Options
         }
 
         /// <summary>
-        /// Sets no sub-option objects itself; it depends on the base constructor for appData and
-        /// proxyData, and p2pData may stay null.
+        /// Clone writes into the existing parts, so this constructor creates the agent parts first.
         /// </summary>
         public RemoteOptions(RemoteOptions opt)
-            : base(opt)
+            : this()
         {
-
+            Clone(opt);
         }
 
         public override void Clone(IOptions data)
