@@ -18,7 +18,7 @@ namespace RallaLix
         /// Handlers receive a null sender; the position comes from Control.MousePosition, not from
         /// the message parameters.
         /// </summary>
-        public delegate void MouseEventHandlerExt<T>(object sender, T isoneof);
+        public delegate void MouseEventHandlerExt<T>(object sender, T args);
 
         public static event MouseEventHandlerExt<RallaLix.Model.utils.MouseEventArgsExt> Drag;
 

@@ -460,7 +460,7 @@ namespace RallaLix.UI.Helpers
             }
         }
 
-        void dialog_LinkClick(object sender, object isoneof)
+        void dialog_LinkClick(object sender, object arg)
         {
             string s = string.Empty;
             RallaLix.Model.utils.Configuration.StartIExplorer(RallaLix.Properties.Settings.Default.LINK_REGISTRATION_TERMS, out s);
