@@ -263,7 +263,7 @@ namespace RallaLix.Model.utils.Options
 
                 if (url.IndexOf(';') != -1)
                 {
-                    string[] arr = ((string)url).Split(new char[] { ';' });
+                    string[] arr = url.Split(new char[] { ';' });
                     foreach (string item in arr)
                     {
                         if (item.IndexOf(':') == -1)
@@ -273,32 +273,32 @@ namespace RallaLix.Model.utils.Options
                         // "https=" only partly stripped. Order of entries in the string therefore
                         // matters.
                         if (type == ProxyType.Http && item.IndexOf("http=") > -1)
-                            return ((string)item).Replace("http=", String.Empty).Split(new char[] { ':' });
+                            return item.Replace("http=", String.Empty).Split(new char[] { ':' });
                         else if (ProxyType.Https == type && item.IndexOf("https=") > -1)
-                            return ((string)item).Replace("https=", String.Empty).Split(new char[] { ':' });
+                            return item.Replace("https=", String.Empty).Split(new char[] { ':' });
                         else if (ProxyType.Socks4 == type && item.IndexOf("socks4=") > -1)
-                            return ((string)item).Replace("socks4=", String.Empty).Split(new char[] { ':' });
+                            return item.Replace("socks4=", String.Empty).Split(new char[] { ':' });
                         else if (ProxyType.Socks5 == type && item.IndexOf("socks5=") > -1)
-                            return ((string)item).Replace("socks5=", String.Empty).Split(new char[] { ':' });
+                            return item.Replace("socks5=", String.Empty).Split(new char[] { ':' });
                         else if (ProxyType.Socks == type && item.IndexOf("socks=") > -1)
-                            return ((string)item).Replace("socks=", String.Empty).Split(new char[] { ':' });
+                            return item.Replace("socks=", String.Empty).Split(new char[] { ':' });
 
                     }
                 }
                 else
                 {
                     if ((url.IndexOf(':') != -1) && (url.IndexOf("http=") != -1) && (type == ProxyType.Http))
-                        return ((string)url).Replace("http=", String.Empty).Split(new char[] { ':' });
+                        return url.Replace("http=", String.Empty).Split(new char[] { ':' });
                     else if ((url.IndexOf(':') != -1) && (url.IndexOf("https=") != -1) && (ProxyType.Https == type))
-                        return ((string)url).Replace("https=", String.Empty).Split(new char[] { ':' });
+                        return url.Replace("https=", String.Empty).Split(new char[] { ':' });
                     else if ((url.IndexOf(':') != -1) && (url.IndexOf("socks4=") != -1) && (ProxyType.Socks4 == type))
-                        return ((string)url).Replace("socks4=", String.Empty).Split(new char[] { ':' });
+                        return url.Replace("socks4=", String.Empty).Split(new char[] { ':' });
                     else if ((url.IndexOf(':') != -1) && (url.IndexOf("socks5=") != -1) && (ProxyType.Socks5 == type))
-                        return ((string)url).Replace("socks5=", String.Empty).Split(new char[] { ':' });
+                        return url.Replace("socks5=", String.Empty).Split(new char[] { ':' });
                     else if ((url.IndexOf(':') != -1) && (url.IndexOf("socks=") != -1) && (ProxyType.Socks == type))
-                        return ((string)url).Replace("socks=", String.Empty).Split(new char[] { ':' });
+                        return url.Replace("socks=", String.Empty).Split(new char[] { ':' });
                     else if ((url.IndexOf(':') != -1) && (type == ProxyType.Http) && url.IndexOf("http=") == -1 && url.IndexOf("https=") == -1  && url.IndexOf("socks") == -1)
-                        return ((string)url).Split(new char[] { ':' });
+                        return url.Split(new char[] { ':' });
                 }
 
                 return new string[] { String.Empty, String.Empty };
