@@ -628,8 +628,8 @@ namespace LeafRegasm
                 // An existing file is used by its full path. Otherwise the file is resolved by
                 // assembly name, which is its file name without extension, and the loaded location
                 // replaces the given path in the arguments.
-                // LoadWithPartialName returns null when nothing matches, and the next line then
-                // throws.
+                // LoadWithPartialName returns null when nothing matches, and reading its Location
+                // then throws.
                 String assemblyLocation = fInfo.Exists ? fInfo.FullName : Assembly.LoadWithPartialName(fInfo.Name.Replace(fInfo.Extension, "")).Location;
                 param = param.Replace(assemblyPath, assemblyLocation);
             }
