@@ -8,6 +8,7 @@ using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using BelvaTro;
 using FileShare = LeafShareManager.p2p.Share.FileShare;
+using LeafShareManager.p2p.Share;
 using RallaLix.Model;
 using RallaLix.Model.Collection;
 using Xunit;
@@ -47,6 +48,7 @@ public class ShareManagerTests : IDisposable
         public void Connect() { ShareContainer.InitilizeRemoteShare(HOST, NET); }
         public bool Check() { return ShareContainer.CheckConnection(HOST); }
         public void Chat(string text) { ShareContainer.SendMessageToChat(HOST, NET, text); }
+        public void Link() { UserConnection.InitilizeConnection(HOST, 1); }
         public string[] Events() { lock (events) return (string[])events.ToArray(typeof(string)); }
 
         public string[] Shares(string user)
@@ -149,5 +151,26 @@ public class ShareManagerTests : IDisposable
         alice = Open("alice", "bob");
         bob.Connect();
         Until(() => bob.Events().Count(e => e == "ConnectDisconnect alice True") == 2);
+    }
+
+    [Fact]
+    public void ASecondLinkToAnAddressThatHasOneIsClosed()
+    {
+        Peer alice = Open("alice", "bob");
+        Peer bob = Open("bob", null);
+        bob.Connect();
+        Until(() => bob.Events().Contains("ConnectDisconnect alice True"));
+
+        // Alice's server takes the second link in place of the first; bob, whose map still holds
+        // the first, closes the second, so alice is left with none.
+        Assert.Throws<ArgumentException>(() => bob.Link());
+        Until(() => !alice.Check());
+    }
+
+    [Fact]
+    public void AFailedAcceptEndsTheWaitForAPeer()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        Assert.True(System.Threading.Tasks.Task.Run(() => UserConnection.InitilizeConnection(listener)).Wait(10000));
     }
 }

@@ -126,15 +126,27 @@ namespace LeafShareManager.p2p.Share {
 
             UserConnection userConn = new UserConnection( hostName, protocolVersion );
 
-            AddNewConnection( userConn );
+            try {
+                AddNewConnection( userConn );
+            } catch ( ArgumentException ) {
+                // The address has a link already: the new one is closed, not left running.
+                userConn.closeSocket.Set();
+                throw;
+            }
         } // InitilizeConnection
 
         private void AcceptConnection(object state) {
             Configuration.ToConsole( "UserConnection.AcceptConnection, In" );
             if ( state != null && state is TcpListener ) {
                 TcpListener listener = (TcpListener)state;
-                // AcceptSocket blocks until a peer connects, so the constructor waits that long.
-                InitializeConnection( new TcpClientExt( listener.AcceptSocket() ) );
+                // AcceptSocket blocks until a peer connects, so the constructor waits that long. A
+                // failed accept releases it with no client.
+                try {
+                    InitializeConnection( new TcpClientExt( listener.AcceptSocket() ) );
+                } catch ( Exception e ) {
+                    Configuration.ToConsole( "UserConnection.AcceptConnection, Exception: {0}", e.Message );
+                    initBlocking.Set();
+                }
             }
             Configuration.ToConsole( "UserConnection.AcceptConnection, Out" );
         } // AcceptConnection
