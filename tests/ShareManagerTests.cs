@@ -173,4 +173,12 @@ public class ShareManagerTests : IDisposable
         var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
         Assert.True(System.Threading.Tasks.Task.Run(() => UserConnection.InitilizeConnection(listener)).Wait(10000));
     }
+
+    [Fact]
+    public void EqualSharesAreOneKey()
+    {
+        FileShare a = new FileShare("/srv/a"), b = new FileShare("/srv/b");
+        a.Name = b.Name = "Docs";
+        Assert.Single(new HashSet<FileShare> { a, b });
+    }
 }

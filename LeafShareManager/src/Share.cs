@@ -129,6 +129,14 @@ namespace LeafShareManager.p2p.Share
         }
 
         /// <summary>
+        /// Built from Name and Type, as Equals compares them, so equal shares hash alike.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return Name.GetHashCode() ^ Type;
+        }
+
+        /// <summary>
         /// Each subclass lists IShareBase again with its own members, so these calls reach them.
         /// </summary>
         public string NetId
