@@ -160,6 +160,11 @@ namespace p2pclient
         protected IntPtr addrP2PListener = IntPtr.Zero;
         protected IntPtr addrP2PAdapterListener = IntPtr.Zero;
         /// <summary>
+        /// The packet callbacks given to route rules: the native side holds only their pointers,
+        /// so they are kept here from being collected.
+        /// </summary>
+        private System.Collections.ArrayList packetProcs = new System.Collections.ArrayList();
+        /// <summary>
         /// Private so every caller shares the instance from GetInstance.
         /// </summary>
         private P2PClientManager()
@@ -687,6 +692,7 @@ namespace p2pclient
             {
                 return -1;
             }
+            packetProcs.Add(inpktproc);
             return add_route_rule_inproc_p2p(src, srcPort, dst, dstPort, protocol, direction, peerName, inpktproc);
         }
 
@@ -696,6 +702,8 @@ namespace p2pclient
             {
                 return -1;
             }
+            packetProcs.Add(inpktproc);
+            packetProcs.Add(outpktproc);
             return add_route_rule_inoutproc_p2p(src, srcPort, dst, dstPort, protocol, direction, peerName, inpktproc, outpktproc);
         }
 
@@ -732,10 +740,15 @@ namespace p2pclient
             recv_p2ppkt(peerName, data, length);
         }
         /// <summary>
-        /// Frees every unmanaged block this object holds: licence, listeners and log listener.
+        /// Frees every unmanaged block this object holds: licence, listeners and log listener. A
+        /// started session is stopped first, so the native side no longer uses them.
         /// </summary>
         public void Dispose()
         {
+            if (isp2pStarted)
+            {
+                Stop();
+            }
             ReleaseP2PCallBacks();
             ReleaseP2PCallBacksExt();
         }
