@@ -153,9 +153,11 @@ namespace RallaLix.Model.utils
 
 	/// <summary>
 	/// The members at offset 4 overlap. Only the one that uType names (a STRRET_TYPE value) holds
-	/// data, so read that one alone.
+	/// data, so read that one alone. That offset holds in a 32-bit process; in a 64-bit one the
+	/// native union starts at 8, so there hand the struct to StrRetToBSTR. Size covers the union's
+	/// MAX_PATH bytes of cStr text in either.
 	/// </summary>
-	[StructLayout(LayoutKind.Explicit)]
+	[StructLayout(LayoutKind.Explicit, Size = 272)]
 	public struct STRRET
 	{
 		[FieldOffset(0)]
