@@ -164,9 +164,10 @@ namespace RallaLix.UI {
                 }
                 
                 // Both session-end messages exit immediately so logout runs before Windows ends
-                // the session.
+                // the session; the query is answered TRUE, so Windows may end it.
                 if (WM_QUERYENDSESSION == m.Msg || WM_ENDSESSION == m.Msg) {
                     Exit();
+                    m.Result = new IntPtr(WM_QUERYENDSESSION == m.Msg ? 1 : 0);
                     break;
                 }
 
@@ -475,7 +476,8 @@ namespace RallaLix.UI {
             args.Add(userId);
             args.Add(share);
 
-            if (!string.IsNullOrEmpty(local)) {
+            // A command keeps its own slot, so the local folder's slot is filled before it.
+            if (!string.IsNullOrEmpty(local) || !string.IsNullOrEmpty(cmd)) {
                 args.Add(local);
             }
             
@@ -1458,7 +1460,7 @@ namespace RallaLix.UI {
             var share = lAddress.Count > 3 ? lAddress[3] : string.Empty;
             // Without a local path the folder defaults to the sync root plus the truncated user
             // id.
-            var local = lAddress.Count > 4 ? lAddress[4] : string.Format("{0}\\{1}", Options.Instance.AppOptions.ReadyDropFolder, userId.TruncateUserID());
+            var local = lAddress.Count > 4 && !string.IsNullOrEmpty(lAddress[4]) ? lAddress[4] : string.Format("{0}\\{1}", Options.Instance.AppOptions.ReadyDropFolder, userId.TruncateUserID());
             var cmd = lAddress.Count > 5 ? lAddress[5] : null;
             var alias = string.Empty;
 
