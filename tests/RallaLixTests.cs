@@ -426,6 +426,31 @@ public class RallaLixTests
         }
     }
 
+    // The program's message filter hands on each typed character as typed, as the message loop
+    // gives it: lower case, and punctuation as itself.
+    [Fact]
+    public void TheMessageFilterPassesOnTypedCharacters()
+    {
+        var typed = new List<char>();
+        KeyPressEventHandler handler = (s, e) => typed.Add(e.KeyChar);
+        GlobalEventHandler.KeyPressed += handler;
+        try
+        {
+            var filter = new GlobalEventHandler();
+            foreach (var m in new[] { Message.Create(IntPtr.Zero, 0x0102, (IntPtr)'a', IntPtr.Zero), Message.Create(IntPtr.Zero, 0x0101, (IntPtr)0x41, IntPtr.Zero),
+                Message.Create(IntPtr.Zero, 0x0102, (IntPtr)'.', IntPtr.Zero), Message.Create(IntPtr.Zero, 0x0101, (IntPtr)0xBE, IntPtr.Zero) })
+            {
+                var message = m;
+                Assert.False(filter.PreFilterMessage(ref message));
+            }
+            Assert.Equal(new[] { 'a', '.' }, typed);
+        }
+        finally
+        {
+            GlobalEventHandler.KeyPressed -= handler;
+        }
+    }
+
     // Properties while logged out: the firewall and advanced tabs saved, then given to the engine
     // when the next login starts it (the engine stand-in logs every parameter at level 0).
     [Fact]

@@ -72,7 +72,7 @@ namespace RallaLix
             {
                 this.isdraged = false;
             }
-            else if (m.Msg == 0x0101) // WM_KEYUP
+            else if (m.Msg == 0x0102) // WM_CHAR
             {
                 if (KeyPressed != null)
                     KeyPressed(null, new KeyPressEventArgs((char)(int)m.WParam));
